@@ -1,0 +1,8 @@
+namespace SuperClass.SetupSystem
+{
+    public class Printers
+    {
+        public string printName;
+        public string amount;
+    }
+}
