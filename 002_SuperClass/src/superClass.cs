@@ -1861,7 +1861,7 @@ namespace SuperClass
         /// <returns></returns>
         public FeedBack<int> InsertTransctionBase<T>(T transaction, string tableName = null)
         {
-            FeedBack<int> returnInfo;
+            FeedBack<int> returnInfo = new FeedBack<int>();
             if (staticVariable.CheckMySQL)
             {
                 Type type = typeof(T);
