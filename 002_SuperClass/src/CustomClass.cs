@@ -51,6 +51,10 @@ namespace SuperClass
         public static string rootDirectory = @"C:\SuperCashier\";
         public static int ScreenNum = 1;
         public static string trade_no;
+        /// <summary>
+        /// Key handed to PublicEvevt.CheckPrinter when the external cashier's order is printed.
+        /// </summary>
+        public static string use_md5_key;
 
         /// <summary>
         /// These are bare host names with no scheme or path.

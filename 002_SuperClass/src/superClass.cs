@@ -693,7 +693,7 @@ namespace SuperClass
         /// <summary>
         /// 打开系统结构
         /// </summary>
-        private void OpenSystem()
+        public void OpenSystem()
         {
             LoginInfo login = default(LoginInfo);
             login.loginname = staticVariable.loginname;

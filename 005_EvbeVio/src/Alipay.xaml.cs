@@ -1089,6 +1089,7 @@ namespace EvbeVio
             if (getPayBarcodeFeedback.status == true)
             {
                 this.Dispatcher.Invoke(new Action(delegate { GlovalVariable.paycodepanel.OpenBarCode(getPayBarcodeFeedback.result["alipay_trade_precreate_response"]["qr_code"].ToString()); }));
+                callbackinfo = JsonConvert.DeserializeObject<CallbackInfo>(getPayBarcodeFeedback.result["alipay_trade_precreate_response"].ToString());// 查询与撤销读取 callbackinfo.trade_no
                 var monitorFeedback = MonitorPayStatus_Directly();
                 if (monitorFeedback.status == true)
                 {

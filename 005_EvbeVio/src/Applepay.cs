@@ -20,7 +20,7 @@ using SuperClass;
 using ThoughtWorks.QRCode.Codec;
 using ThoughtWorks.QRCode.Codec.Data;
 using ThoughtWorks.QRCode.Codec.Util;
-using WxPayAPI;
+using WxPayApi;
 using SuperClass.SetupSystem;
 using RouteOperator = SuperClass.Route.RouteOperator;
 
@@ -45,7 +45,7 @@ namespace EvbeVio
         /// typeName feeds the pay type and pay status lookups and the print type. payBank is stored
         /// as the transaction's bank_type.
         /// </summary>
-        String typeName = "bank";
+        String typeName = "applepay";
         String payBank = "银联";
         /// <summary>
         /// trade_no is built once per page and used as trade_no, out_trade_no and transaction_id,
@@ -128,6 +128,10 @@ namespace EvbeVio
             {
                 if (Convert.ToDecimal(ModifyMoney.Text.Substring(1)) > 0)
                 {
+                    // Charges through the XGD terminal with the same request as Unionpay (0 = pay,
+                    // amount in fen padded to 12, trade_no tail as trace and reference, cashier).
+                    response1 = new UnionPosResponse_xgd();
+                    Abmcs("0|" + (PayMoney * 100).ToString("0").PadLeft(12, '0') + "|000000|" + trade_no.Substring(trade_no.Length - 7) + "|" + trade_no.Substring(trade_no.Length - 7) + "|" + staticVariable.cashier.PadRight(12, '0'), ref response1);
                     // The worker starts only when response1 carries response code "00". Otherwise
                     // nothing happens after code 102.
                     if (response1.ResponseCode == "00")
@@ -245,7 +249,7 @@ namespace EvbeVio
 
         /// <summary>
         /// Returns typeName plus "_se" when the page has no order number and "_hs" when it has one,
-        /// for example "bank_se".
+        /// for example "applepay_se".
         /// </summary>
         string GetPrintType()
         {

@@ -77,7 +77,7 @@ namespace EvbeVio
             // The trade number is a timestamp, then a random number from 0 to 999998, then the
             // store code, all joined as text. It is made once per page, so every post for this
             // sale carries the same number.
-            trade_no = SuperClass.PublicEvevt.GetTimeStamp() + new Random().Next(0, 999999) + SuperClass.staticVariable.license.store;
+            trade_no = PublicEvevt.GetTimeStamp() + new Random().Next(0, 999999) + SuperClass.staticVariable.license.store;
             order_sn = order_Sn;
         }
         private void enterButton_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -82,7 +82,7 @@ namespace EvbeVio
             InitializeComponent();
             barcode.Focus();
             // Timestamp, a random number from 0 to 999998 and the store code, joined as text.
-            trade_no = SuperClass.PublicEvevt.GetTimeStamp() + new Random().Next(0, 999999) + SuperClass.staticVariable.license.store;
+            trade_no = PublicEvevt.GetTimeStamp() + new Random().Next(0, 999999) + SuperClass.staticVariable.license.store;
             order_sn = order_Sn;
             screentimer.Tick += new EventHandler(screenTimer);
             screentimer.Interval = TimeSpan.FromSeconds(1);
@@ -189,7 +189,7 @@ namespace EvbeVio
                 return;
             }
             FeedBack<JObject> fb = GetBarPay();            
-            LinkInterface postlink = SuperClass.staticVariable.postlinkinfo;
+            PostLinkInfo postlink = SuperClass.staticVariable.postlinkinfo;
             // Success needs a good status, code "90000", and exactly this message text. Any other
             // reply shows the server's message.
             if (fb.status == true && ((JObject)fb.result)["code"].ToString() == "90000" && ((JObject)fb.result)["message"].ToString() == "优惠券使用成功")

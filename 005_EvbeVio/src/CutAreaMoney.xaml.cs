@@ -129,6 +129,7 @@ namespace EvbeVio
             if (SetType == 1)
             {
                 setupSystem.setupsystem.pay_money_point_opened = true;
+                if (setupSystem.setupsystem.pay_money_point == null) setupSystem.setupsystem.pay_money_point = new RecognizePoint();
                 setupSystem.setupsystem.pay_money_point.x1 = Canvas.GetLeft(cut);
                 setupSystem.setupsystem.pay_money_point.y1 = Canvas.GetTop(cut);
                 setupSystem.setupsystem.pay_money_point.x2 = Canvas.GetLeft(cut) + cut.ActualWidth;
@@ -137,6 +138,7 @@ namespace EvbeVio
             else if (SetType == 2)
             {
                 setupSystem.setupsystem.order_sn_point_opened = true;
+                if (setupSystem.setupsystem.order_sn_point == null) setupSystem.setupsystem.order_sn_point = new RecognizePoint();
                 setupSystem.setupsystem.order_sn_point.x1 = Canvas.GetLeft(cut);
                 setupSystem.setupsystem.order_sn_point.y1 = Canvas.GetTop(cut);
                 setupSystem.setupsystem.order_sn_point.x2 = Canvas.GetLeft(cut) + cut.ActualWidth;
@@ -145,6 +147,7 @@ namespace EvbeVio
             else if (SetType == 3)
             {
                 setupSystem.setupsystem.extra1_point_opened = true;
+                if (setupSystem.setupsystem.extra1_point == null) setupSystem.setupsystem.extra1_point = new RecognizePoint();
                 setupSystem.setupsystem.extra1_point.x1 = Canvas.GetLeft(cut);
                 setupSystem.setupsystem.extra1_point.y1 = Canvas.GetTop(cut);
                 setupSystem.setupsystem.extra1_point.x2 = Canvas.GetLeft(cut) + cut.ActualWidth;
@@ -153,6 +156,7 @@ namespace EvbeVio
             else if (SetType == 4)
             {
                 setupSystem.setupsystem.extra2_point_opened = true;
+                if (setupSystem.setupsystem.extra2_point == null) setupSystem.setupsystem.extra2_point = new RecognizePoint();
                 setupSystem.setupsystem.extra2_point.x1 = Canvas.GetLeft(cut);
                 setupSystem.setupsystem.extra2_point.y1 = Canvas.GetTop(cut);
                 setupSystem.setupsystem.extra2_point.x2 = Canvas.GetLeft(cut) + cut.ActualWidth;

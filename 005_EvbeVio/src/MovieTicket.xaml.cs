@@ -36,7 +36,7 @@ namespace EvbeVio
         private decimal PayMoney;
         private decimal Pay_Point;
         private bool buymessage;
-        private SuperClass.CallbackInfo callbackinfo;
+        private CallbackInfo callbackinfo;
         //传入消息委托
         public SendMainHandler sendmainHandler;
         private string typeName = "coupon";

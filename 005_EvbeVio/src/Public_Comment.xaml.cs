@@ -120,7 +120,7 @@ namespace EvbeVio
         /// </summary>
         private void UpdateInfo()
         {
-            int StatusId = UpdateTransaction().status;
+            bool StatusId = UpdateTransaction().status;
         }
         /// <summary>
         /// Returns only the store server's reply; the API, member and company posts run after it

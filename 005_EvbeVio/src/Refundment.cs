@@ -351,6 +351,8 @@ namespace EvbeVio
         public static FeedBack<JObject> Wxrefund(string transaction_id, string out_trade_no, string total_fee, string refund_fee)
         {
             Log.Info("Refund", "Refund is processing...");
+            // The SDK reads the merchant settings from its static WxPayConfig.
+            WxPaySettings.Load();
 
             WxPayData data = new WxPayData();
 

@@ -27,7 +27,8 @@ namespace EvbeVio
 
         private Thread myThread_free;
 
-        private string[] pay_type = new string[15];
+        //按支付类型代码(Refund_Button.logos / PublicEvevt.GetPay_Type)取退款分支
+        private string[] pay_type = new string[15] { null, "alipay", "weixin", "zhongan", "yiqianbao", "superpoint", "bank", "cash", null, null, null, "coupon", null, "point", "vipcard" };
         public delegate void SimpleHandler(string order_sn, decimal money = 0, decimal point = 0, double num = 0);
 
         public delegate void ClearHandler();
@@ -84,7 +85,7 @@ namespace EvbeVio
             if (search.result.Rows.Count != 0)
             {
                 //退卡原会员还原
-                GlovalVariable.vip_card = search.result.Rows[0]["member_id"].ToString();
+                GlovalVariable.vip_card = BuyVipInfo.VIP_Card = search.result.Rows[0]["member_id"].ToString();
 
                 for (int i = 0; i < search.result.Rows.Count; i++)
                 {
@@ -156,7 +157,7 @@ namespace EvbeVio
             if (token.result.Rows.Count != 0)
             {
                 //判断网络是否通畅
-                if (sclass.SearchNetworkConnections())
+                if (sclass.SearchNetworkConnections(1))
                 {
                     //发送会员商店
                     int index = 3;
@@ -165,7 +166,7 @@ namespace EvbeVio
                     json["filiale"] = staticVariable.license.filiale;
                     json["action"] = "user/user_login";
                     json["t_key"] = index + "_" + sclass.AESDecrypt(staticVariable.T_Key[index]);
-                    RouteResult routeResult = RouteOperator.GetServerRouteByid(token.result.Rows[0]["vip_card"].ToString().Substring(0, 4));
+                    RouteModel routeResult = RouteOperator.GetServerRouteByid(token.result.Rows[0]["vip_card"].ToString().Substring(0, 4));
                     string url = routeResult.url;
                     FeedBack<JObject> user = sclass.POSTInterface(url, JsonConvert.SerializeObject(json), index, 2, token.result.Rows[0]["vip_card"].ToString());
                     if (Convert.ToInt32(user.result["status"]) == 1)
@@ -246,14 +247,14 @@ namespace EvbeVio
 
             string result = "";
 
-            if (sclass.SearchNetworkConnections())
+            if (sclass.SearchNetworkConnections(1))
             {
                 if (Convert.ToInt32(json["index"]) == 0)
                 {
                     BuyVipInfo.VIP_Card = json["member_id"].ToString();
                     memberpaytype = false;
                     memberpayJson = json;
-                    if (sclass.SearchNetworkConnections())
+                    if (sclass.SearchNetworkConnections(1))
                     {
                         staticVariable.PayType_id = 14;
                         transaction.pay_type = "14";
@@ -341,7 +342,7 @@ namespace EvbeVio
                      + transaction.coupon_id + "', '" + transaction.coupon_fee_money + "', '"
                      + transaction.customer_flag + "', '" + transaction.company_flag + "', '" + transaction.store_flag + "', '" + transaction.collect_flag + "', '" + transaction.ladbrand_flag + "', '" + transaction.file_flag + "')").message != "false")
                         {
-                            if (sclass.SearchNetworkConnections())
+                            if (sclass.SearchNetworkConnections(1))
                             {
                                 //发送充值流水Thread
                                 myThread_free = new Thread(new ThreadStart(CashNetwork));
@@ -368,13 +369,13 @@ namespace EvbeVio
             string result = "";
 
             superClass sclass = new superClass();
-            if (sclass.SearchNetworkConnections())
+            if (sclass.SearchNetworkConnections(1))
             {
                 int index = 3;
 
                 json["action"] = "vipcard/get_store_card_info";
                 json["t_key"] = index + "_" + sclass.AESDecrypt(staticVariable.T_Key[index]);
-                RouteResult routeResult = RouteOperator.GetServerRouteByid(json["vip_card"].ToString().Substring(0, 4));
+                RouteModel routeResult = RouteOperator.GetServerRouteByid(json["vip_card"].ToString().Substring(0, 4));
                 string url = routeResult.url;
                 FeedBack<JObject> user = sclass.POSTInterface(url, JsonConvert.SerializeObject(json), index, 2, json["vip_card"].ToString());
 
@@ -428,12 +429,12 @@ namespace EvbeVio
             }
 
             //判断网络是否通畅
-            if (sclass.SearchNetworkConnections())
+            if (sclass.SearchNetworkConnections(1))
             {
                 //发送会员商店
                 int index = 3;
 
-                RouteResult routeResult = RouteOperator.GetServerRouteByid(json["customer"].ToString().Substring(0, 4));
+                RouteModel routeResult = RouteOperator.GetServerRouteByid(json["customer"].ToString().Substring(0, 4));
                 string url = routeResult.url;
                 string action = "user_login";
                 ScanLogin v = new ScanLogin();
@@ -507,20 +508,20 @@ namespace EvbeVio
             JObject json = JObject.Parse(recData);
             superClass sclass = new superClass();
 
-            if (sclass.SearchNetworkConnections())
+            if (sclass.SearchNetworkConnections(1))
             {
                 int index = 3;
 
                 json["action"] = "user/change_on_credit";
                 json["t_key"] = index + "_" + sclass.AESDecrypt(staticVariable.T_Key[index]);
 
-                RouteResult routeResult = RouteOperator.GetServerRouteByid(json["vip_card"].ToString().Substring(0, 4));
+                RouteModel routeResult = RouteOperator.GetServerRouteByid(json["vip_card"].ToString().Substring(0, 4));
                 string url = routeResult.url;
                 FeedBack<JObject> user = sclass.POSTInterface(url, JsonConvert.SerializeObject(json), index, 2, json["vip_card"].ToString());
                 if (Convert.ToInt32(user.result["status"]) == 1)
                 {
                     result = "true";
-                    if (sclass.SearchNetworkConnections())
+                    if (sclass.SearchNetworkConnections(1))
                     {
                         StratOrderNetwork Stratnetwork = new StratOrderNetwork();
                         Stratnetwork.threadJSON = json;
@@ -546,7 +547,7 @@ namespace EvbeVio
             JObject json = JObject.Parse(recData);
             superClass sclass = new superClass();
 
-            if (sclass.SearchNetworkConnections())
+            if (sclass.SearchNetworkConnections(1))
             {
                 int index = 2;
                 json["action"] = "storeuser/get_store_credit_list";
@@ -577,7 +578,7 @@ namespace EvbeVio
             JObject json = JObject.Parse(recData);
 
             superClass sclass = new superClass();
-            if (sclass.SearchNetworkConnections())
+            if (sclass.SearchNetworkConnections(1))
             {
                 int index = 5;
                 JObject user = sclass.POSTInterface(staticVariable.API_Website, "{\"barcode\":\"" + json["barcode"] + "\",\"action\":\"goods/info\",\"t_key\":\"" + index + "_" + sclass.AESDecrypt(staticVariable.T_Key[index]) + "\"}", index, 0, "0").result;
@@ -718,7 +719,7 @@ namespace EvbeVio
 
                     sclass.POSTInterface(staticVariable.Store_Website, "{\"transaction_id\":\"" + transaction_id + "\",\"total_fee\":\"" + total_fee + "\",\"refund_fee\":\"" + refund_fee + "\",\"action\":\"cash/refund\",\"t_key\":\"2_" + sclass.AESDecrypt(staticVariable.T_Key[2]) + "\"}", 2);
 
-                    RouteResult routeResult = RouteOperator.GetServerRouteByid(BuyVipInfo.VIP_Card.Substring(0, 4));
+                    RouteModel routeResult = RouteOperator.GetServerRouteByid(BuyVipInfo.VIP_Card.Substring(0, 4));
                     string url = routeResult.url;
                     Refund = sclass.POSTInterface(url, "{\"transaction_id\":\"" + transaction_id + "\",\"out_refund_no\":\"" + outrefundno + "\",\"total_fee\":\"" + total_fee + "\",\"refund_fee\":\"" + refund_fee + "\",\"action\":\"transactions/refund\",\"t_key\":\"3_" + sclass.AESDecrypt(staticVariable.T_Key[3]) + "\"}", 3, 2, BuyVipInfo.VIP_Card).result;
                     Convert.ToInt32(Refund["status"]);
@@ -869,7 +870,7 @@ namespace EvbeVio
             {
                 index = 3;
                 Json["t_key"] = index + "_" + sclass.AESDecrypt(staticVariable.T_Key[index]);
-                RouteResult routeResult = RouteOperator.GetServerRouteByid(Json["member_id"].ToString().Substring(0, 4));
+                RouteModel routeResult = RouteOperator.GetServerRouteByid(Json["member_id"].ToString().Substring(0, 4));
                 string url = routeResult.url;
                 JObject RefundBank = sclass.POSTInterface(url, JsonConvert.SerializeObject(Json), index, 2, Json["member_id"].ToString()).result;
                 if (Convert.ToInt32(RefundBank["status"]) == 1)

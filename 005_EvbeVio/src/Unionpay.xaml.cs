@@ -46,7 +46,7 @@ namespace EvbeVio
         /// </summary>
         public SendMainHandler sendmainHandler;
         
-        private string typeName = "bank";
+        private string typeName = "unionpay";
         private string trade_no;
         private string payBank = "银联";
         private string order_sn = "";

@@ -803,7 +803,7 @@ namespace EvbeVio
         private void MainPayEvent()
         {
             FeedBack<JObject> f = GetPayBarcode();
-            HttpPostInfo httppost = staticVariable.postlinkinfo;
+            PostLinkInfo httppost = staticVariable.postlinkinfo;
             if (f.status == true)
             {
                 this.Dispatcher.Invoke(new Action(delegate
@@ -1002,10 +1002,9 @@ namespace EvbeVio
                         FeedBack<JObject> fb_monitor = MonitorPayStatus(fb.result["transaction_id"].ToString());
                         if (fb_monitor.status)
                         {
-                            // The monitored result is read from the alipay_trade_query_response
-                            // key, not vipcard_response. This branch updates the UI and prints; it
-                            // doesn't start Updaterecord or add a BuyPay entry.
-                            callbackinfo = JsonConvert.DeserializeObject<CallbackInfo>(fb_monitor.result["alipay_trade_query_response"].ToString());
+                            // This branch updates the UI and prints; it doesn't start
+                            // Updaterecord or add a BuyPay entry.
+                            callbackinfo = JsonConvert.DeserializeObject<CallbackInfo>(fb_monitor.result["vipcard_response"].ToString());
                             callbackinfo.type = GetPrintType();
                             callbackinfo.order_sn = order_sn;
                             this.Dispatcher.Invoke(new Action(delegate
@@ -1701,7 +1700,7 @@ namespace EvbeVio
             payload["t_key"] = "1_" + GlovalVariable.superclass.AESDecrypt(SuperClass.staticVariable.T_Key[1]);
             string data = JsonConvert.SerializeObject(payload);
             FeedBack<JObject> fb = GlovalVariable.superclass.POSTInterface(staticVariable.Store_Website, data, 1);
-            HttpPostInfo httppost = staticVariable.postlinkinfo;
+            PostLinkInfo httppost = staticVariable.postlinkinfo;
             if (fb.status == true)
             {
                 callbackinfo = JsonConvert.DeserializeObject<CallbackInfo>(fb.result["vipcard_response"].ToString());

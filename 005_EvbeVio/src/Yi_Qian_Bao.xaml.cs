@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Runtime.InteropServices;
+using SuperClass;
 using SuperClass.Route;
 using System.Net.Sockets;
 namespace EvbeVio

@@ -15,7 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using WxPayAPI;
+using WxPayApi;
 
 namespace EvbeVio
 {

@@ -792,11 +792,14 @@ namespace EvbeVio
                 FeedBack<JObject> monitor = this.MonitorPayStatus();
                 if (monitor.status && monitor.result["data"]["status"].ToString() == "2")
                 {
+                    callbackinfo = new CallbackInfo { type = GetPrintType(), order_sn = order_sn, trade_no = trade_no, transaction_id = trade_no };
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         this.UI_SuccessPay();
                         sendmainHandler(106, typeName, order_sn, PayMoney);
                     }));
+                    Transaction_Thread = new Thread(Updaterecord) { IsBackground = true };
+                    Transaction_Thread.Start();
                 }
                 else
                 {
@@ -904,11 +907,14 @@ namespace EvbeVio
                 FeedBack<JObject> monitor = this.MonitorPayStatus();
                 if (monitor.status && monitor.result["data"]["status"].ToString() == "2")
                 {
+                    callbackinfo = new CallbackInfo { type = GetPrintType(), order_sn = order_sn, trade_no = trade_no, transaction_id = trade_no };
                     this.Dispatcher.Invoke(new Action(() =>
                     {
                         this.UI_SuccessPay();
                         sendmainHandler(106, typeName, order_sn, PayMoney);
                     }));
+                    Transaction_Thread = new Thread(Updaterecord) { IsBackground = true };
+                    Transaction_Thread.Start();
                 }
                 else
                 {

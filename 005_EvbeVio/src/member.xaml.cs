@@ -2,7 +2,7 @@ using AopSdk;
 using DPUruNet;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RecognizeModule;
+using RecognizeNumber;
 using SuperClass;
 using SuperClass.SetupSystem;
 using System;
@@ -972,30 +972,30 @@ namespace EvbeVio
                                     {
                                         user_id = Convert.ToInt32(((JObject)feedback.result)["user_id"]),
                                         user_name = ((JObject)feedback.result)["user_name"].ToString(),
-                                        name = registvip.vip_name,
+                                        name = ((JObject)feedback.result)["name"].ToString(),
                                         nickname = ((JObject)feedback.result)["nickname"].ToString(),
                                         password = ((JObject)feedback.result)["password"].ToString(),
                                         pay_password = ((JObject)feedback.result)["pay_password"].ToString(),
                                         salt = ((JObject)feedback.result)["salt"].ToString(),//---------这个插入时没有
                                         card_type = "0",
-                                        id_card = (registvip.vip_cardId),
-                                        mobile_phone = registvip.mobile_phone,
+                                        id_card = ((JObject)feedback.result)["id_card"].ToString(),
+                                        mobile_phone = ((JObject)feedback.result)["mobile_phone"].ToString(),
                                         email = "",
-                                        birthday = registvip.vip_birthday,
-                                        sex = registvip.vip_sex,
-                                        home_addr = registvip.vip_address,
-                                        reg_ip = ((JObject)feedback.result)["ip"].ToString(),
+                                        birthday = ((JObject)feedback.result)["birthday"].ToString(),
+                                        sex = ((JObject)feedback.result)["sex"].ToString(),
+                                        home_addr = ((JObject)feedback.result)["home_addr"].ToString(),
+                                        reg_ip = ((JObject)feedback.result)["reg_ip"].ToString(),
                                         reg_time = Convert.ToInt32(((JObject)feedback.result)["reg_time"]),
                                         add_time = Convert.ToInt32((DateTime.Now - DateStart).TotalSeconds),
                                         is_useable = "正常",
-                                        fingerprint_template = "",
+                                        fingerprint_template = finger_template,
                                         fingerprint_img = "",
                                         working_place = "",//--------------是填写的
-                                        sources = ((JObject)feedback.result)["sources"].ToString(),//---------这个插入时没有
-                                        nation = registvip.vip_nation,
-                                        expiry_date = registvip.vip_validDate,
-                                        vip_card = ((JObject)feedback.result)["card_no"].ToString(),
-                                        issuing_authority = registvip.vip_police,
+                                        sources = ((JObject)feedback.result)["from"].ToString(),
+                                        nation = ((JObject)feedback.result)["nation"].ToString(),
+                                        expiry_date = ((JObject)feedback.result)["expiry_date"].ToString(),
+                                        vip_card = ((JObject)feedback.result)["vip_card"].ToString(),
+                                        issuing_authority = ((JObject)feedback.result)["issuing_authority"].ToString(),
                                         professional = "",//---------------------这个是填写的
                                         is_real_checked = Convert.ToInt32(((JObject)feedback.result)["is_real_checked"]),
                                         avatar = ((JObject)feedback.result)["avatar"].ToString(),

@@ -2813,6 +2813,8 @@ namespace EvbeVio
                 dt_trsc = GlovalVariable.superclass.SelectMySQL(trsc_sql);
                 dt_trsc_count = GlovalVariable.superclass.SelectMySQL(trcs_count);
             }
+            // One-shot keyword, as on the web path.
+            info.keyword = "";
 
             // No rows takes the else branch, which empties the grid.
             if (dt_trsc.result.Rows.Count > 0)
@@ -3054,6 +3056,8 @@ namespace EvbeVio
                 dt_shop_temp = GlovalVariable.superclass.SelectMySQL(orders_sql);
                 dt_shopping_count = GlovalVariable.superclass.SelectMySQL("select count(`id`) from `cashier_orders` where `stock_time` >=" + PublicEvevt.GetTimeStamp(start_time) + " and `stock_time` <=" + PublicEvevt.GetTimeStamp(end_time) + " and `order_sn` = '" + SqlEscape(info.keyword) + "'");
             }
+            // One-shot keyword, as on the web path.
+            info.keyword = "";
 
 
             // No orders takes the else branch, which empties the grid.
@@ -3280,6 +3284,8 @@ namespace EvbeVio
         /// </summary>
         private void DB_Transaction_Detail(string transaction_id)
         {
+            // The id came in through info.keyword; clear it, as the web path does.
+            info.keyword = "";
             FeedBack<DataTable> dt_trsc = new FeedBack<DataTable>();
             // Makes transaction_list visible before the lookup.
             transaction_list.Visibility = Visibility.Visible;

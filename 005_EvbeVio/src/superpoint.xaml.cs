@@ -30,7 +30,7 @@ using System.IO.Ports;
 using System.Runtime.InteropServices;
 using System.Data;
 using System.Windows.Threading;
-using RecognizeModule;
+using RecognizeNumber;
 
 namespace EvbeVio
 {

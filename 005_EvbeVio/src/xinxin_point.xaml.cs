@@ -142,6 +142,8 @@ namespace EvbeVio
                 // digits or more can exceed decimal's range); an empty box leaves Pay_Point at its
                 // last value.
                 this.Pay_Point = Convert.ToDecimal(ModifyMoney.Text);
+                // The deducted points are also the amount booked on the bill (as SuperPoint sends them).
+                this.PayMoney = this.Pay_Point;
             }
         }
 

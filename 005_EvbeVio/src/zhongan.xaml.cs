@@ -702,6 +702,7 @@ namespace EvbeVio
 
                 if (monitor.status)
                 {
+                    callbackinfo = new CallbackInfo { trade_no = trade_no };
                     callbackinfo.type = GetPrintType();
                     callbackinfo.order_sn = order_sn;
                     Dispatcher.Invoke(
@@ -721,6 +722,7 @@ namespace EvbeVio
                     S.pay_time = DateTime.Now;
                     S.money = PayMoney;
                     GlovalVariable.BuyPay.transaction_list.Add(S);
+                    new Thread(Updaterecord) { IsBackground = true }.Start();
                     if (!GlovalVariable.softvison)
                     {
                         FeedBack<JObject> checkprint = PublicEvevt.CheckPrinter();
