@@ -955,7 +955,7 @@ namespace EvbeVio
 
             request.BizContent = JsonConvert.SerializeObject(new
             {
-                out_trade_no = order_sn ?? "",
+                out_trade_no = trade_order ?? "",
                 trade_no = callbackinfo.trade_no ?? ""
             });
 
@@ -1041,7 +1041,7 @@ namespace EvbeVio
 
             request.BizContent = JsonConvert.SerializeObject(new
             {
-                out_trade_no = order_sn ?? "",
+                out_trade_no = trade_order ?? "",
                 trade_no = callbackinfo.trade_no ?? ""
             });
             AlipayTradeCancelResponse response = client.Execute(request);

@@ -136,7 +136,7 @@ namespace EvbeVio
                     // nothing happens after code 102.
                     if (response1.ResponseCode == "00")
                     {
-                        sendmainHandler(108, typeName, "", 0, 0, "", "");
+                        sendmainHandler(108, typeName, order_sn, PayMoney);
                         // An earlier UpdateInfo thread is aborted before a new one is started.
                         if (MainPay_Thread != null)
                         {

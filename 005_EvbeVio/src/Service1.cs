@@ -85,7 +85,7 @@ namespace EvbeVio
             if (search.result.Rows.Count != 0)
             {
                 //退卡原会员还原
-                GlovalVariable.vip_card = BuyVipInfo.VIP_Card = search.result.Rows[0]["member_id"].ToString();
+                BuyVipInfo.VIP_Card = search.result.Rows[0]["member_id"].ToString();
 
                 for (int i = 0; i < search.result.Rows.Count; i++)
                 {

@@ -66,3 +66,79 @@ namespace EvbeVio.Tests
         }
     }
 }
+
+namespace EvbeVio.Tests
+{
+    public class ServiceTests
+    {
+        [Fact]
+        public void OutOrderOfAnUnknownOrderAnswersEmptyAndChangesNothing()
+        {
+            superClass sc = DatabaseTests.Connected();
+            BuyVipInfo.VIP_Card = "unchanged";
+            string before = sc.SelectMySQL("SELECT COUNT(*) FROM `cashier_transaction_records`").result.Rows[0][0].ToString();
+            Assert.Equal("", new Service1().OutOrder("{\"order_sn\":\"" + Guid.NewGuid().ToString("N") + "\"}"));
+            Assert.Equal("unchanged", BuyVipInfo.VIP_Card);
+            Assert.Equal(before, sc.SelectMySQL("SELECT COUNT(*) FROM `cashier_transaction_records`").result.Rows[0][0].ToString());
+        }
+
+        [Fact]
+        public void InitServiceAnswersTheStoreOfTheLicence()
+        {
+            staticVariable.license.store = "S001";
+            staticVariable.license.cashier = "10001M1";
+            staticVariable.license.store_name = "测试店";
+            var info = Newtonsoft.Json.Linq.JObject.Parse(new Service1().InitService());
+            Assert.Equal("S001", info["store"].ToString());
+            Assert.Equal("10001M1", info["cashier"].ToString());
+            Assert.Equal("测试店", info["storename"].ToString());
+        }
+
+        [Fact]
+        public void MemberLoginWithoutNetworkFindsTheLocalMember()
+        {
+            superClass sc = DatabaseTests.Connected();
+            Assert.False(sc.SearchNetworkConnections(1));
+            string card = "8888" + DateTime.Now.Ticks.ToString().Substring(8);
+            PublicEvevt.pInsertTransctionBase(new System.Collections.Generic.List<cashier_users>
+            {
+                new cashier_users { vip_card = card, name = "张三", mobile_phone = "13800000001" },
+                new cashier_users { vip_card = card + "1", name = "李四", mobile_phone = "13800000002" },
+            });
+            var reply = Newtonsoft.Json.Linq.JObject.Parse(new Service1().MemberLogin("{\"customer\":\"" + card + "\",\"password\":\"x\"}"));
+            Assert.Equal("0", reply["networks"].ToString());
+            Assert.Equal(card, reply["result"][0]["vip_card"].ToString());
+            Assert.Equal("李四", sc.SelectMySQL("SELECT `name` FROM `cashier_users` WHERE `vip_card`='" + card + "1'").result.Rows[0][0].ToString());
+        }
+    }
+
+    public class RefundAndReceiptTests
+    {
+        [Fact]
+        public void WeixinRefundTakesTheSavedMerchantAndFailsWithoutItsCertificate()
+        {
+            SuperClass.SetupSystem.setupSystem.setupsystem.weixin_appid = "wxA";
+            SuperClass.SetupSystem.setupSystem.setupsystem.weixin_mchid = "123";
+            FeedBack<Newtonsoft.Json.Linq.JObject> refund = Refundment.Wxrefund("tx1", "", "12.50", "12.50");
+            Assert.Equal("wxA", WxPayApi.WxPayConfig.APPID);
+            Assert.Equal("123", WxPayApi.WxPayConfig.MCHID);
+            Assert.False(refund.status);
+            Assert.Equal("退款失败", refund.message);
+        }
+
+        [Fact]
+        public void WeixinSlipWithItsBarcodeIsPrinted()
+        {
+            new PrintPay(new CallbackInfo
+            {
+                type = "weixin_se",
+                order_sn = "O1",
+                out_trade_no = "20261218123456",
+                transaction_id = "4200000001",
+                cash_fee = 12.5m,
+                bank_type = "CFT",
+                appid = "wx1",
+            });
+        }
+    }
+}
