@@ -53,6 +53,10 @@ namespace EvbeVio
         /// Filled by Yi_Sign.
         /// </summary>
         public static YiqianbaoResponse response1;
+        /// <summary>
+        /// Start of the time stamps: 1970-01-01 08:00 local time.
+        /// </summary>
+        static readonly DateTime DateStart = new DateTime(1970, 1, 1, 8, 0, 0);
 
         /// <summary>
         /// Signs in to the platform (superClass.OpenSystem: "signin/login", fills iKey and T_Key[0..16]).
@@ -77,7 +81,7 @@ namespace EvbeVio
         /// </summary>
         public static string GetTimeStamp()
         {
-            return Convert.ToInt32((DateTime.Now - new DateTime(1970, 1, 1, 8, 0, 0)).TotalSeconds).ToString();
+            return GetTimeStamp(DateTime.Now);
         }
 
         /// <summary>
@@ -85,7 +89,7 @@ namespace EvbeVio
         /// </summary>
         public static string GetTimeStamp(DateTime time)
         {
-            return Convert.ToInt32((time - new DateTime(1970, 1, 1, 8, 0, 0)).TotalSeconds).ToString();
+            return Convert.ToInt32((time - DateStart).TotalSeconds).ToString();
         }
 
         /// <summary>
@@ -93,7 +97,7 @@ namespace EvbeVio
         /// </summary>
         public static DateTime GetTime(string timeStamp)
         {
-            return new DateTime(1970, 1, 1, 8, 0, 0).AddSeconds(Convert.ToDouble(timeStamp));
+            return DateStart.AddSeconds(Convert.ToDouble(timeStamp));
         }
 
         /// <summary>
@@ -218,13 +222,18 @@ namespace EvbeVio
         }
 
         /// <summary>
-        /// QR image of a text, as PayCodePanel draws it.
+        /// QR image of a text, for the customer window (PayCodePanel) and the settings pages.
         /// </summary>
         public static BitmapSource SetBarCode(string barcode)
         {
             QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
+            // The QR version is fixed at 12, so every code uses the same module grid whatever the
+            // content length.
             qrCodeEncoder.QRCodeVersion = 12;
+            // GB2312 encoding allows Chinese characters in the content.
             Bitmap bt = qrCodeEncoder.Encode(barcode, System.Text.Encoding.GetEncoding("GB2312"));
+            // The System.Drawing bitmap is turned into a WPF BitmapSource through an HBITMAP
+            // handle, because a WPF Image cannot show System.Drawing bitmaps directly.
             return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                 bt.GetHbitmap(),
                 IntPtr.Zero,
