@@ -154,12 +154,6 @@ CREATE TABLE IF NOT EXISTS `cashier_cards` (
   `card_img`  VARCHAR(255)
 );
 
--- Read: member GetiporUrl (id = first four characters of the card number).
-CREATE TABLE IF NOT EXISTS `cashier_route` (
-  `id`  VARCHAR(16),
-  `url` VARCHAR(255)
-);
-
 -- Written by Service1 (member top-up failures); datetime is DateTime.Now.ToString() text.
 CREATE TABLE IF NOT EXISTS `cashier_recharge_log` (
   `type`       INT,

@@ -38,11 +38,14 @@ namespace EvbeVio
         public static int process = 1;
         public static object _userlevel;
         /// <summary>
-        /// Card number of the member of the current order; null when there is none.
+        /// Card number of the member of the current order (BuyVipInfo.VIP_Card); null when there is none.
         /// </summary>
-        public static string vip_card;
-        public static bool Alipay_services;
-        public static bool Wxpay_services;
+        public static string vip_card { get { return BuyVipInfo.VIP_Card; } set { BuyVipInfo.VIP_Card = value; } }
+        /// <summary>
+        /// The platform collects the payments (licence money_collection non-zero): pay and refund through the platform server.
+        /// </summary>
+        public static bool Alipay_services { get { return staticVariable.license.money_collection != 0; } }
+        public static bool Wxpay_services { get { return staticVariable.license.money_collection != 0; } }
         public static SetSystem setsystem { get { return (SetSystem)_setsystem; } set { _setsystem = value; } }
         public static Random random = new Random();
     }

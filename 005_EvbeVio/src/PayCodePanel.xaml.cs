@@ -61,7 +61,19 @@ namespace EvbeVio
 
         internal void OpenBarCode(string barcode)
         {
-            codeImage.Source = PublicEvevt.SetBarCode(barcode);
+            QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
+            // The QR version is fixed at 12, so every code uses the same module grid whatever the
+            // content length.
+            qrCodeEncoder.QRCodeVersion = 12;
+            // GB2312 encoding allows Chinese characters in the content.
+            Bitmap bt = qrCodeEncoder.Encode(barcode, System.Text.Encoding.GetEncoding("GB2312"));
+            // The System.Drawing bitmap is turned into a WPF BitmapSource through an HBITMAP
+            // handle, because a WPF Image cannot show System.Drawing bitmaps directly.
+            codeImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                bt.GetHbitmap(),
+                IntPtr.Zero,
+                System.Windows.Int32Rect.Empty,
+                BitmapSizeOptions.FromEmptyOptions());
         }
 
         public void OpenForm(string typename, string barcode, decimal money)

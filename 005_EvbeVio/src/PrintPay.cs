@@ -572,6 +572,7 @@ namespace EvbeVio
                         //现金
                         img = Resource.cash_print;
                         break;
+                    case 6:
                     case 8:
                         //银联
                         img = Resource.bank_card_print;
@@ -588,9 +589,9 @@ namespace EvbeVio
                     default:
                         break;
                 }
-                // Codes 1, 2, 3 and 8 print the full block: logo, amount, buyer account, refund
+                // Codes 1, 2, 3, 6 and 8 print the full block: logo, amount, buyer account, refund
                 // code and a signature box.
-                if (PublicEvevt.GetPay_Type(m.typename) == 1 || PublicEvevt.GetPay_Type(m.typename) == 2 || PublicEvevt.GetPay_Type(m.typename) == 3 || PublicEvevt.GetPay_Type(m.typename) == 8)
+                if (PublicEvevt.GetPay_Type(m.typename) == 1 || PublicEvevt.GetPay_Type(m.typename) == 2 || PublicEvevt.GetPay_Type(m.typename) == 3 || PublicEvevt.GetPay_Type(m.typename) == 6 || PublicEvevt.GetPay_Type(m.typename) == 8)
                 {
                     // Draws the logo at one fifth scale, then steps 20 to the first text row under
                     // it.

@@ -110,7 +110,7 @@ namespace EvbeVio
 
         /// <summary>
         /// Pay-type code of a page's type name (the values of Refund_Button.logos); 0 when unknown.
-        /// Unionpay and Applepay run on the bank-card terminal and are recorded as "bank".
+        /// Unionpay runs on the bank-card terminal and is recorded as "bank".
         /// </summary>
         public static int GetPay_Type(string typename)
         {
@@ -130,7 +130,6 @@ namespace EvbeVio
                     return 5;
                 case "bank":
                 case "unionpay":
-                case "applepay":
                     return 6;
                 case "cash":
                     return 7;
@@ -145,19 +144,21 @@ namespace EvbeVio
                 case "ele":
                     return 17;
                 case "jingdong":
-                    return 22;
+                    return 23;
+                case "applepay":
+                    return 24;
                 default:
                     return 0;
             }
         }
 
         /// <summary>
-        /// Pay status of a recorded payment: 0 waiting, 2 paid, 4 failed. Records are written once
-        /// the payment is done, so it is 2.
+        /// Pay status of a recorded payment, as the report reads it: 1 done. Records are written once
+        /// the payment is done, so it is 1.
         /// </summary>
         public static int GetPay_Status(string typename)
         {
-            return 2;
+            return 1;
         }
 
         /// <summary>
@@ -222,18 +223,13 @@ namespace EvbeVio
         }
 
         /// <summary>
-        /// QR image of a text, for the customer window (PayCodePanel) and the settings pages.
+        /// QR image of a text, as PayCodePanel draws it.
         /// </summary>
         public static BitmapSource SetBarCode(string barcode)
         {
             QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
-            // The QR version is fixed at 12, so every code uses the same module grid whatever the
-            // content length.
             qrCodeEncoder.QRCodeVersion = 12;
-            // GB2312 encoding allows Chinese characters in the content.
             Bitmap bt = qrCodeEncoder.Encode(barcode, System.Text.Encoding.GetEncoding("GB2312"));
-            // The System.Drawing bitmap is turned into a WPF BitmapSource through an HBITMAP
-            // handle, because a WPF Image cannot show System.Drawing bitmaps directly.
             return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                 bt.GetHbitmap(),
                 IntPtr.Zero,

@@ -28,7 +28,7 @@ namespace EvbeVio
         private Thread myThread_free;
 
         //按支付类型代码(Refund_Button.logos / PublicEvevt.GetPay_Type)取退款分支
-        private string[] pay_type = new string[15] { null, "alipay", "weixin", "zhongan", "yiqianbao", "superpoint", "bank", "cash", null, null, null, "coupon", null, "point", "vipcard" };
+        private string[] pay_type = new string[25] { null, "alipay", "weixin", "zhongan", "yiqianbao", "superpoint", "bank", "cash", null, null, null, "coupon", null, "point", "vipcard", null, null, null, null, null, null, null, null, null, null };
         public delegate void SimpleHandler(string order_sn, decimal money = 0, decimal point = 0, double num = 0);
 
         public delegate void ClearHandler();
@@ -212,6 +212,10 @@ namespace EvbeVio
                         JObject resultjson = (JObject)JsonConvert.DeserializeObject(result);
                         resultjson["networks"] = 0;
                         result = JsonConvert.SerializeObject(resultjson);
+
+                        BuyVipInfo.VIP_Card = selectmysql.result.Rows[0]["vip_card"].ToString();
+                        BuyVipInfo.VIP_Name = selectmysql.result.Rows[0]["name"].ToString();
+                        BuyVipInfo.VIP_Mobile = selectmysql.result.Rows[0]["mobile_phone"].ToString();
                     }
                     else
                     {

@@ -1,9 +1,11 @@
 /*
- * WeChat direct payment (customer scans). The confirm button places a NATIVE order through
+ * WeChat payment (customer scans). The confirm button places a NATIVE order through
  * WxPayApi.UnifiedOrder, as setWeixin does for its test order, and shows its code_url on the
  * customer window (103 + paycodepanel.OpenBarCode, as the Alipay page does). A worker thread then
  * polls the order with ReturnPay.Query every 400 ms until it is paid or the 90-s timer runs out
- * (107). A paid order gives 106, a bill entry, the sale record (Updaterecord, as on the Alipay page)
+ * (107). When the platform collects the payments (GlovalVariable.Wxpay_services) the order, the
+ * query and the close on time-out are posted to the platform instead, as on the Alipay page.
+ * A paid order gives 106, a bill entry, the sale record (Updaterecord, as on the Alipay page)
  * and a receipt; the next press ("完成收款") sends 108 to the host.
  */
 using Newtonsoft.Json;
@@ -252,6 +254,10 @@ namespace EvbeVio
         /// </summary>
         private FeedBack<JObject> GetPayBarcode()
         {
+            if (GlovalVariable.Wxpay_services)
+            {
+                return PostServices("/pay_services");
+            }
             FeedBack<JObject> back = new FeedBack<JObject>();
             try
             {
@@ -299,6 +305,10 @@ namespace EvbeVio
                 Thread.Sleep(400);
                 if (GlovalVariable.overtime == true)
                 {
+                    if (GlovalVariable.Wxpay_services)
+                    {
+                        PostServices("/close_services");
+                    }
                     feedback.status = false;
                     feedback.code = 6005;
                     feedback.message = "交易已超时";
@@ -312,7 +322,7 @@ namespace EvbeVio
                 }
                 try
                 {
-                    var queryFeedback = ReturnPay.Query(trade_no);
+                    var queryFeedback = GlovalVariable.Wxpay_services ? PostServices("/notify_services") : ReturnPay.Query(trade_no);
                     if (queryFeedback.status == true)
                     {
                         feedback = queryFeedback;
@@ -329,6 +339,14 @@ namespace EvbeVio
             }
             buymessage = false;
             return feedback;
+        }
+        /// <summary>
+        /// 平台代收：下单、查询、关闭订单提交到平台（同支付宝页面）
+        /// </summary>
+        private FeedBack<JObject> PostServices(string action)
+        {
+            var payinfo = new PayInfo { money = PayMoney, order_sn = order_sn, out_trade_no = trade_no, action = typeName + action, t_key = PublicEvevt.GetTKey() };
+            return GlovalVariable.superclass.POSTInterface(staticVariable.Store_Website, JsonConvert.SerializeObject(payinfo), GlovalVariable.process);
         }
         /// <summary>
         /// 记录交易：本地数据库、API、门店、会员与公司服务器（同支付宝页面）
@@ -385,8 +403,11 @@ namespace EvbeVio
             GlovalVariable.superclass.InsertTransctionBase<cashier_transaction_records>(transaction);
             transaction.t_key = "5_" + new superClass().AESDecrypt(staticVariable.T_Key[5]);
             GlovalVariable.superclass.POSTInterfaceTop(staticVariable.API_Website, JsonConvert.SerializeObject(transaction), 5);
-            transaction.t_key = PublicEvevt.GetTKey();
-            GlovalVariable.superclass.POSTInterfaceTop(staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), GlovalVariable.process);
+            if (!GlovalVariable.Wxpay_services)
+            {
+                transaction.t_key = PublicEvevt.GetTKey();
+                GlovalVariable.superclass.POSTInterfaceTop(staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), GlovalVariable.process);
+            }
             if (GlovalVariable.vip_card != null)
             {
                 transaction.trade_type = "1";

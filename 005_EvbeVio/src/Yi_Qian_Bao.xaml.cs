@@ -187,7 +187,7 @@ namespace EvbeVio
                     {
                         if (response1.ResponseCode == "00")
                         {
-                            this.sendmainHandler(108, typeName);
+                            this.sendmainHandler(108, typeName, order_sn, PayMoney);
                             // Aborts any earlier recording thread so that only one UpdateInfo runs
                             // per page.
                             if (MainPay_Thread != null) MainPay_Thread.Abort();

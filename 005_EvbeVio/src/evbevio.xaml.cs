@@ -80,7 +80,7 @@ namespace EvbeVio
         public evbevio()
         {
             InitializeComponent();
-            new Thread(new ThreadStart(() => { GlovalVariable.superclass.UploadError(); })) { IsBackground = true }.Start();
+            new Thread(new ThreadStart(() => { GlovalVariable.superclass.UploadError(); })); 
             new Thread(new ThreadStart(InitializeSystem)) { IsBackground = true }.Start();
             touch_timer.Tick += new EventHandler(touch_timer_Tick);
             touch_timer.Interval = TimeSpan.FromMilliseconds(6);

@@ -1518,7 +1518,7 @@ namespace EvbeVio
         }
         private string GetiporUrl(string id)
         {
-            return GlovalVariable.superclass.SelectMySQL("select `url` from `cashier_route` where `id`='" + id + "'").result.Rows[0][0].ToString();
+            return SuperClass.Route.RouteOperator.GetServerRouteByid(id).url;
         }
         private void mobile_phone_KeyDown(object sender, KeyEventArgs e)
         {

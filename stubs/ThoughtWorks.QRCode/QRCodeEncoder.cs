@@ -1,5 +1,5 @@
 // Stand-in for the ThoughtWorks.QRCode library (QR code encoder), which no package registry serves.
-// QRCodeEncoder hands the work on to ZXing.Net; only the members PayCodePanel uses exist.
+// QRCodeEncoder hands the work on to ZXing.Net; only the members PayCodePanel and PublicEvevt.SetBarCode use exist.
 using System.Drawing;
 using System.Text;
 using ZXing;

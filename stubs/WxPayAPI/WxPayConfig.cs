@@ -17,9 +17,3 @@ namespace WxPayApi
         public static string IP = "127.0.0.1";
     }
 }
-
-// Applepay.cs and alipay_person.xaml.cs import this spelling of the namespace and take nothing from it.
-namespace WxPayAPI
-{
-    internal static class NamespaceMarker { }
-}

@@ -25,6 +25,14 @@ namespace EvbeVio.Tests
             Assert.All(GetDistrict.city_list, c => Assert.Contains(GetDistrict.province_list, p => p.region_id == c.parent_id));
             Assert.All(GetDistrict.district_list, d => Assert.Contains(GetDistrict.city_list, c => c.region_id == d.parent_id));
         }
+
+        [Fact]
+        public void PagesRecordThePayTypeCodesTheReportNames()
+        {
+            Assert.Equal("ApplePay", PublicEvevt.GetPayType(PublicEvevt.GetPay_Type("applepay")));
+            Assert.Equal("京东钱包", PublicEvevt.GetPayType(PublicEvevt.GetPay_Type("jingdong")));
+            Assert.Equal("银行卡", PublicEvevt.GetPayType(PublicEvevt.GetPay_Type("bank")));
+        }
     }
 
     public class TransactionRecordTests
@@ -39,6 +47,7 @@ namespace EvbeVio.Tests
                 order_sn = order,
                 pay_money = 12.5m,
                 pay_type = PublicEvevt.GetPay_Type("alipay"),
+                pay_status = PublicEvevt.GetPay_Status("alipay"),
                 store_name = "测试店",
                 trade_type = "0",
                 time_end = PublicEvevt.GetTimeStamp(),
@@ -51,6 +60,7 @@ namespace EvbeVio.Tests
             Assert.Equal(12.5m, Convert.ToDecimal(rows.Rows[0]["pay_money"]));
             Assert.Equal("测试店", rows.Rows[0]["store_name"].ToString());
             Assert.Equal("0", rows.Rows[0]["trade_type"].ToString());
+            Assert.Equal("1", rows.Rows[0]["pay_status"].ToString());
 
             staticVariable.CheckMySQL = false;
             try
@@ -109,6 +119,9 @@ namespace EvbeVio.Tests
             Assert.Equal("0", reply["networks"].ToString());
             Assert.Equal(card, reply["result"][0]["vip_card"].ToString());
             Assert.Equal("李四", sc.SelectMySQL("SELECT `name` FROM `cashier_users` WHERE `vip_card`='" + card + "1'").result.Rows[0][0].ToString());
+            Assert.Equal(card, GlovalVariable.vip_card);
+            new Service1().MemberLogout("{}");
+            Assert.Null(GlovalVariable.vip_card);
         }
     }
 
@@ -127,9 +140,9 @@ namespace EvbeVio.Tests
         }
 
         [Fact]
-        public void WeixinSlipWithItsBarcodeIsPrinted()
+        public void WeixinSlipReachesThePrinterWithItsAmountAndTransaction()
         {
-            new PrintPay(new CallbackInfo
+            string printed = ReceiptPrinter.Printed(() => new PrintPay(new CallbackInfo
             {
                 type = "weixin_se",
                 order_sn = "O1",
@@ -138,7 +151,24 @@ namespace EvbeVio.Tests
                 cash_fee = 12.5m,
                 bank_type = "CFT",
                 appid = "wx1",
-            });
+            }));
+            Assert.Contains("12.50", printed);
+            Assert.Contains("4200000001", printed);
+        }
+
+        [Fact]
+        public void OrderReceiptListsTheBankCardPayment()
+        {
+            superClass sc = DatabaseTests.Connected();
+            string order = "R" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            sc.InsertMySQL("INSERT INTO `cashier_orders` (`order_sn`,`count_id`) VALUES ('" + order + "', 7)");
+            SuperClass.SetupSystem.setupSystem.setupsystem.printer1 = new SuperClass.SetupSystem.Printers { printName = "receipt", amount = "1" };
+            GlovalVariable.BuyPay.transaction_list.Clear();
+            GlovalVariable.BuyPay.transaction_list.Add(new BuyMoneyList { typename = "bank", money = 30m, out_trade_no = "BANK0001" });
+            string printed = ReceiptPrinter.Printed(() => new PrintPay(new CallbackInfo { type = "order_sn", order_sn = order }));
+            Assert.Contains(order, printed);
+            Assert.Contains("30.00", printed);
+            Assert.Contains("BANK0001", printed);
         }
     }
 }

@@ -1,9 +1,11 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace EvbeVio.Tests
 {
@@ -50,6 +52,35 @@ namespace EvbeVio.Tests
         public void Dispose()
         {
             listener.Close();
+        }
+    }
+
+    /// <summary>The CUPS queue "receipt" that .ci/run sets up sends each job to 127.0.0.1:9100; this reads one job back as text.</summary>
+    public static class ReceiptPrinter
+    {
+        public static string Printed(Action print)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 9100);
+            listener.Start();
+            try
+            {
+                print();
+                Task<TcpClient> job = listener.AcceptTcpClientAsync();
+                if (!job.Wait(TimeSpan.FromSeconds(30)))
+                    throw new TimeoutException("no job reached the printer");
+                string file = Path.GetTempFileName();
+                using (TcpClient client = job.Result)
+                using (FileStream output = File.Create(file))
+                    client.GetStream().CopyTo(output);
+                var ps2ascii = Process.Start(new ProcessStartInfo("ps2ascii", file) { UseShellExecute = false, RedirectStandardOutput = true, StandardOutputEncoding = Encoding.UTF8 });
+                string text = ps2ascii.StandardOutput.ReadToEnd();
+                ps2ascii.WaitForExit();
+                return text;
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
     }
 }
