@@ -79,6 +79,7 @@ namespace RecognizeNumber
             // map to the same path.
             var path = AppDomain.CurrentDomain.BaseDirectory + GetTimeStamp() + ".bmp";
             bp.Save(path);
+            bp.Dispose();
             return path;
         }
 
@@ -128,6 +129,9 @@ namespace RecognizeNumber
             engine.SetVariable("tessedit_char_whitelist", numberStr);
             var page = engine.Process(img);
             var text = page.GetText();
+            page.Dispose();
+            engine.Dispose();
+            img.Dispose();
             // The capture file is removed after recognition, so a path from SaveImg lasts only for
             // this call.
             File.Delete(pic);
