@@ -6,6 +6,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
@@ -15,17 +16,30 @@ namespace RecognizeNumber
 { 
     internal static class ScreenShot
     {
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        [DllImport("user32.dll")]
+        private static extern int GetSystemMetrics(int nIndex);
         public static Bitmap Capture()
         {
-            // SystemParameters gives sizes in WPF device-independent units, truncated to int here.
-            using (var bitmap = new Bitmap((int)SystemParameters.PrimaryScreenWidth,
-                                            (int)SystemParameters.PrimaryScreenHeight, Imaging.PixelFormat.Format32bppArgb))
+            // GetSystemMetrics gives the primary screen size in pixels (SM_CXSCREEN = 0, SM_CYSCREEN = 1).
+            using (var bitmap = new Bitmap(GetSystemMetrics(0),
+                                            GetSystemMetrics(1), Imaging.PixelFormat.Format32bppArgb))
             {
                 using (var gc = Graphics.FromImage(bitmap))
                 {
                     gc.CopyFromScreen(0, 0, 0, 0, bitmap.Size);
-                   return BitmapFromSource(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(),IntPtr.Zero, Int32Rect.Empty,
+                    var hBitmap = bitmap.GetHbitmap();
+                    try
+                    {
+                        return BitmapFromSource(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap,IntPtr.Zero, Int32Rect.Empty,
                                             BitmapSizeOptions.FromEmptyOptions()));
+                    }
+                    finally
+                    {
+                        DeleteObject(hBitmap);
+                    }
                 }
             }
         }
@@ -42,7 +56,10 @@ namespace RecognizeNumber
                 BitmapEncoder enc = new BmpBitmapEncoder();
                 enc.Frames.Add(BitmapFrame.Create(bitmapsource));
                 enc.Save(outStream);
-                bitmap = new Bitmap(outStream);
+                using (var streamBitmap = new Bitmap(outStream))
+                {
+                    bitmap = new Bitmap(streamBitmap);
+                }
             }
             return bitmap;
         }
