@@ -225,10 +225,10 @@ namespace SuperClass
         public string GetMAC()
         {
             string strMAC = "";
+            IntPtr buffer;
+            buffer = IntPtr.Zero;
             try
             {
-                IntPtr buffer;
-                buffer = IntPtr.Zero;
                 uint size = 100;
                 buffer = Marshal.AllocHGlobal(100);
                 if (GetAdaptersAddresses(0, 0, IntPtr.Zero, buffer, ref size) == 0x6f)
@@ -272,6 +272,11 @@ namespace SuperClass
             }
             catch
             {
+            }
+            finally
+            {
+                if (buffer != IntPtr.Zero)
+                    Marshal.FreeHGlobal(buffer);
             }
             return strMAC;
         }
@@ -470,13 +475,15 @@ namespace SuperClass
             bool returnValue = true;
             try
             {
-                FileStream outFileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
-                byte[] inData = Encoding.UTF8.GetBytes(Input);
-                ICryptoTransform desEncrypt = new DESCryptoServiceProvider().CreateEncryptor(rgbKey, rgbIV);
-                CryptoStream cryStream = new CryptoStream(outFileStream, desEncrypt, CryptoStreamMode.Write);
-                cryStream.Write(inData, 0, inData.Length);
-                cryStream.Close();
-                outFileStream.Close();
+                using (FileStream outFileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+                {
+                    byte[] inData = Encoding.UTF8.GetBytes(Input);
+                    ICryptoTransform desEncrypt = new DESCryptoServiceProvider().CreateEncryptor(rgbKey, rgbIV);
+                    CryptoStream cryStream = new CryptoStream(outFileStream, desEncrypt, CryptoStreamMode.Write);
+                    cryStream.Write(inData, 0, inData.Length);
+                    cryStream.Close();
+                    outFileStream.Close();
+                }
             }
             catch
             {
@@ -491,17 +498,26 @@ namespace SuperClass
             string returnValue = "0";
             try
             {
-                FileStream inFileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                using (FileStream inFileStream = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+                {
+                    ICryptoTransform desDecrypt = new DESCryptoServiceProvider().CreateDecryptor(rgbKey, rgbIV);
 
-                ICryptoTransform desDecrypt = new DESCryptoServiceProvider().CreateDecryptor(rgbKey, rgbIV);
 
+                    using (CryptoStream cryStreamr = new CryptoStream(inFileStream, desDecrypt, CryptoStreamMode.Read))
+                    {
+                        byte[] tmpBytes = new byte[2000];
+                        MemoryStream tmpData = new MemoryStream();
 
-                CryptoStream cryStreamr = new CryptoStream(inFileStream, desDecrypt, CryptoStreamMode.Read);
-                byte[] tmpBytes = new byte[2000];
-
-                int tmpValue = cryStreamr.Read(tmpBytes, 0, tmpBytes.Length);
-                returnValue = Encoding.UTF8.GetString(tmpBytes, 0, tmpValue);
-                inFileStream.Close();
+                        int tmpValue = cryStreamr.Read(tmpBytes, 0, tmpBytes.Length);
+                        while (tmpValue > 0)
+                        {
+                            tmpData.Write(tmpBytes, 0, tmpValue);
+                            tmpValue = cryStreamr.Read(tmpBytes, 0, tmpBytes.Length);
+                        }
+                        returnValue = Encoding.UTF8.GetString(tmpData.ToArray());
+                    }
+                    inFileStream.Close();
+                }
             }
             catch
             {
@@ -572,13 +588,15 @@ namespace SuperClass
             {
                 try
                 {
-                    FileStream outFileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
-                    byte[] inData = Encoding.UTF8.GetBytes(Input);
-                    ICryptoTransform desEncrypt = new DESCryptoServiceProvider().CreateEncryptor(rgbKey, rgbIV);
-                    CryptoStream cryStream = new CryptoStream(outFileStream, desEncrypt, CryptoStreamMode.Write);
-                    cryStream.Write(inData, 0, inData.Length);
-                    cryStream.Close();
-                    outFileStream.Close();
+                    using (FileStream outFileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+                    {
+                        byte[] inData = Encoding.UTF8.GetBytes(Input);
+                        ICryptoTransform desEncrypt = new DESCryptoServiceProvider().CreateEncryptor(rgbKey, rgbIV);
+                        CryptoStream cryStream = new CryptoStream(outFileStream, desEncrypt, CryptoStreamMode.Write);
+                        cryStream.Write(inData, 0, inData.Length);
+                        cryStream.Close();
+                        outFileStream.Close();
+                    }
                 }
                 catch
                 {
@@ -877,9 +895,12 @@ namespace SuperClass
                         returnving.code = 6004;
                         returnving.message = "网络问题(" + strValue + ")";
                        
-                        Openthread = new Thread(OpenSystem);
-                        Openthread.IsBackground = true;
-                        Openthread.Start();
+                        if (Openthread == null || !Openthread.IsAlive)
+                        {
+                            Openthread = new Thread(OpenSystem);
+                            Openthread.IsBackground = true;
+                            Openthread.Start();
+                        }
                         
                     }
 
@@ -1036,9 +1057,12 @@ namespace SuperClass
                         returnving.status = false;
                         returnving.code = 6004;
                         returnving.message = "网络问题(" + strValue + ")";
-                        Openthread = new Thread(OpenSystem);
-                        Openthread.IsBackground = true;
-                        Openthread.Start();
+                        if (Openthread == null || !Openthread.IsAlive)
+                        {
+                            Openthread = new Thread(OpenSystem);
+                            Openthread.IsBackground = true;
+                            Openthread.Start();
+                        }
 
                     }
 
@@ -1531,7 +1555,6 @@ namespace SuperClass
                     {
                         text += sr.ReadToEnd();
                     }
-                    finfo.Delete();
                 }
                 try
                 {
@@ -1540,6 +1563,10 @@ namespace SuperClass
                 catch
                 {
                     return;
+                }
+                foreach (FileInfo finfo in files)
+                {
+                    finfo.Delete();
                 }
             }
 
@@ -1576,7 +1603,7 @@ namespace SuperClass
                 {
                     POSTInterfaceTop(uploadError.ip, uploadError.content, 12);
                 }
-                else if (uploadError.process == 3)
+                else
                 {
                     POSTInterfaceTop(uploadError.ip, uploadError.content, uploadError.process, uploadError.services);
                 }
@@ -1649,8 +1676,14 @@ namespace SuperClass
 
         private void openconn()
         {
-            conn1.Open(); conn2.Open(); conn3.Open(); conn4.Open(); conn5.Open(); conn6.Open(); conn7.Open(); conn8.Open();
-            conn9.Open(); conn10.Open();
+            try
+            {
+                conn1.Open(); conn2.Open(); conn3.Open(); conn4.Open(); conn5.Open(); conn6.Open(); conn7.Open(); conn8.Open();
+                conn9.Open(); conn10.Open();
+            }
+            catch
+            {
+            }
         }
 
         private MySqlConnection conn1 = new MySqlConnection(staticVariable.ConnStr);
