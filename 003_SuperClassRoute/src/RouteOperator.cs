@@ -54,7 +54,7 @@ namespace SuperClass.Route
             }
             finally
             {
-                fsWrite.Close();
+                if (fsWrite != null) fsWrite.Close();
             }
         }
 
@@ -113,7 +113,7 @@ namespace SuperClass.Route
             }
             finally
             {
-                fsRead.Close();
+                if (fsRead != null) fsRead.Close();
             }
         }
 
