@@ -45,6 +45,7 @@ namespace SuperClass.SetupSystem
         public static void SetSystem(int index = 0)
         {
             string path = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)+@"\SuperCashier\";
+            Directory.CreateDirectory(path);
             switch (index)
             {
                 case 0://默认
@@ -84,8 +85,9 @@ namespace SuperClass.SetupSystem
         private static string Decrypt(string filePath)//解密读文件
         {
             string path_de="0";
+            FileStream filer = null;
             try{
-                FileStream filer = new FileStream(filePath, FileMode.Open, FileAccess.Read);
+                filer = new FileStream(filePath, FileMode.Open, FileAccess.Read);
                 ICryptoTransform ct = new DESCryptoServiceProvider().CreateDecryptor(new byte[]{ 1, 2, 3, 4, 5, 6, 7, 8 }, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
                 CryptoStream filere = new CryptoStream(filer, ct, CryptoStreamMode.Read);
                 byte[] filed = new byte[5000];
@@ -94,15 +96,21 @@ namespace SuperClass.SetupSystem
                 filer.Close();
             }catch{
                 path_de = "0";
+            }finally{
+                if (filer != null)
+                {
+                    filer.Close();
+                }
             }
             return path_de;
         }
         private static bool Encrypt(string Input, string filePath)
     {
         bool result = true;
+        FileStream stream = null;
         try 
         {
-            FileStream stream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
+            stream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
             byte[] bytes = Encoding.UTF8.GetBytes(Input);
             ICryptoTransform transform = new DESCryptoServiceProvider().CreateEncryptor(new byte[]{ 1, 2, 3, 4, 5, 6, 7, 8 }, new byte[]{ 1, 2, 3, 4, 5, 6, 7, 8 });
             CryptoStream stream2 = new CryptoStream(stream, transform, CryptoStreamMode.Write);
@@ -113,6 +121,13 @@ namespace SuperClass.SetupSystem
         catch
         {
             result = false;
+        }
+        finally
+        {
+            if (stream != null)
+            {
+                stream.Close();
+            }
         }
         return result;
     }
