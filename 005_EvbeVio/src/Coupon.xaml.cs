@@ -121,6 +121,10 @@ namespace EvbeVio
             lable_text.Visibility = System.Windows.Visibility.Visible;
             label_Top.Content = "请扫取优惠券条码";
             lable_text.Content = "使用多功能条码枪扫取二维码或条形码";
+            barcode.Text = "";
+            barcode.Visibility = System.Windows.Visibility.Visible;
+            barcode.Focusable = true;
+            barcode.Focus();
         }
         //支付计时器
         private void screenTimer(object sender, EventArgs e)
