@@ -8,6 +8,7 @@
  */
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -44,6 +45,9 @@ namespace EvbeVio
         /// </summary>
         System.Windows.Point point;
         bool mouseok = false;
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
         private void can_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // A visible confirm panel means a captured area awaits a decision, so new drags are
@@ -80,7 +84,19 @@ namespace EvbeVio
                 p2.Y = Convert.ToInt32(Canvas.GetTop(cut) + cut.Height);
                 // The bitmap captured between p1 and p2 becomes a WPF image source for the
                 // preview, and the confirm panel shown next blocks further drags.
-                images.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(CutMoney_Test.GetImg(p1, p2).GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()); 
+                IntPtr hBitmap;
+                using (var bmp = CutMoney_Test.GetImg(p1, p2))
+                {
+                    hBitmap = bmp.GetHbitmap();
+                }
+                try
+                {
+                    images.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
                 SetCut_Panel.Visibility = Visibility.Visible;
             }
         }
@@ -101,6 +117,7 @@ namespace EvbeVio
                 }
                 else
                 {
+                    Canvas.SetLeft(cut, point.X);
                     cut.Width = p_new.X - point.X;
                 }
                 if (p_new.Y < point.Y)
@@ -110,6 +127,7 @@ namespace EvbeVio
                 }
                 else
                 {
+                    Canvas.SetTop(cut, point.Y);
                     cut.Height = p_new.Y - point.Y;
                 }
             }
