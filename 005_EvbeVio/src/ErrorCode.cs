@@ -48,7 +48,7 @@ namespace EvbeVio
                     errorCode.Error_result = "未签约条码支付或者合同已到期";
                     errorCode.Solution = "联系支付宝小二签约条码支付";
                     break;
-                case "ACQ.EXIST_FORBIDDEN_ WORD"://订单信息中包含违禁词
+                case "ACQ.EXIST_FORBIDDEN_WORD"://订单信息中包含违禁词
                     errorCode.Sub_msg = "订单信息中包含违禁词";
                     errorCode.Error_result = "订单信息中(标题，商品名称，描述等)包含了违禁词";
                     errorCode.Solution = "修改订单信息后，重新发起请求";
@@ -466,7 +466,7 @@ namespace EvbeVio
                 case "NOT_UTF8":
                     errorCode.Sub_msg = "编码格式错误";
                     errorCode.Error_result = "未使用指定编码格式";
-                    errorCode.Solution = "请使用NOT_UTF8编码格式 ";
+                    errorCode.Solution = "请使用UTF-8编码格式 ";
                     break;
                 // This is not a gateway code: the printer-offline text is passed in as the code
                 // itself and comes back in all three fields, the remedy with a trailing space.
