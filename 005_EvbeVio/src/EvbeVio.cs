@@ -28,6 +28,7 @@ namespace EvbeVio
     {
         private SuperClass.superClass Superclass = new SuperClass.superClass();
         private Thread myThread_40;
+        private JObject postJSON;
         public JObject threadJSON;
 
         public void ThreadOrderNetwork(int index)
@@ -39,6 +40,7 @@ namespace EvbeVio
                     // Join blocks the calling thread until the earlier post has returned.
                     this.myThread_40.Join();
                 }
+                this.postJSON = this.threadJSON;
                 this.myThread_40 = new Thread(new ThreadStart(this.thread_40));
                 // As a background thread it does not keep the process alive at exit.
                 this.myThread_40.IsBackground = true;
@@ -50,7 +52,7 @@ namespace EvbeVio
         {
             // JObject is a reference type, so the action and t_key written below also appear in
             // the object the caller assigned to threadJSON.
-            JObject threadJSON = this.threadJSON;
+            JObject threadJSON = this.postJSON;
             int index = 1;
             threadJSON["action"] = "storeuser/change_on_credit";
             threadJSON["t_key"] = index + "_" + this.Superclass.AESDecrypt(SuperClass.staticVariable.T_Key[index]);
