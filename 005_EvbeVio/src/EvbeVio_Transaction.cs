@@ -245,13 +245,15 @@ namespace EvbeVio
                 index = 3;
                 transaction.action = "transactions/add_store_transaction_records";
                 // The route is looked up from the first four characters of member_id; for example,
-                // "12345678" gives "1234". Unlike the other path, nothing here checks for an empty
-                // or short id or for a "false" url, so member_id must have at least four
-                // characters.
-                string url = SuperClass.Route.RouteOperator.GetServerRouteByid(transaction.member_id.Substring(0, 4)).url;
+                // "12345678" gives "1234". An empty or short id, or a "false" url, skips the
+                // home-server post.
+                string url = (!string.IsNullOrEmpty(transaction.member_id) && (transaction.member_id.Length >= 4)) ? SuperClass.Route.RouteOperator.GetServerRouteByid(transaction.member_id.Substring(0, 4)).url : "false";
                 transaction.t_key = index + "_" + this.superclass.AESDecrypt(SuperClass.staticVariable.T_Key[index]);
                 // The home server's status is converted but not used.
-                Convert.ToInt32(this.superclass.POSTInterface(url, JsonConvert.SerializeObject(transaction), index, 2, transaction.member_id).result["status"]);
+                if (url != "false")
+                {
+                    Convert.ToInt32(this.superclass.POSTInterface(url, JsonConvert.SerializeObject(transaction), index, 2, transaction.member_id).result["status"]);
+                }
                 index = 4;
                 transaction.action = "order/add_store_transaction_records";
                 // The same object is reused, so action and t_key must be overwritten before each
