@@ -245,6 +245,10 @@ namespace EvbeVio
             }
 
             //获取第1个指纹读取器
+            if (_readers.Count == 0)
+            {
+                return;
+            }
             CurrentReader = _readers[0];
             bool open;
             // OpenReader is retried with no delay and no limit, so this call does not return until
@@ -318,7 +322,10 @@ namespace EvbeVio
                 if (!CheckCaptureResult(captureResult)) return;
                 foreach (Fid.Fiv fiv in captureResult.Data.Views)
                 {
-                    SendMessage(Action2.SendBitmap, CreateBitmap(fiv.RawImage, fiv.Width, fiv.Height));
+                    using (Bitmap bmp = CreateBitmap(fiv.RawImage, fiv.Width, fiv.Height))
+                    {
+                        SendMessage(Action2.SendBitmap, bmp);
+                    }
                 }
             }
             catch (Exception ex)
@@ -373,6 +380,10 @@ namespace EvbeVio
                                 if (q.status)
                                 {
                                     firstFinger = Fmd.DeserializeXml(GlovalVariable.superclass.AESDecrypt(str));
+                                }
+                                else
+                                {
+                                    continue;
                                 }
                             }
                             else
