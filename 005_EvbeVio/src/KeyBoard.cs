@@ -282,7 +282,7 @@ namespace EvbeVio
         /// </summary>
         private void textBox_KeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Enter || (e.Key == Key.Decimal && ((TextBox)sender).Text.IndexOf(".") == -1) || (e.Key == Key.OemPeriod && ((TextBox)sender).Text.IndexOf(".") == -1))//0-9 0小键盘-9小键盘
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Enter || (e.Key == Key.Decimal && ((TextBox)sender).Text.IndexOf(".") == -1) || (e.Key == Key.OemPeriod && ((TextBox)sender).Text.IndexOf(".") == -1))//0-9 0小键盘-9小键盘
             {
                        //当是积分时不能添加小数点
                 if ((typeName == "storepoint" || typeName == "superpoint" || typeName == "xinxin_point") && ((e.Key == Key.Decimal && ((TextBox)sender).Text.IndexOf(".") == -1) || (e.Key == Key.OemPeriod && ((TextBox)sender).Text.IndexOf(".") == -1)))
