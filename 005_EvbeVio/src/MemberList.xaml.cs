@@ -325,6 +325,8 @@ namespace EvbeVio
             {
                 JObject resule = feedBack.result;
                 List<cashier_users> Add_list = new List<cashier_users>();
+                if (wait_mark != "")
+                    wait_mark += ",";
                 // Each entry of user_info becomes one cashier_users record. A non-numeric member,
                 // cash_back, money, reg_time, is_real_checked or add_time value throws from Parse,
                 // so that response inserts nothing.
