@@ -100,6 +100,10 @@ namespace EvbeVio
             lable_text.Visibility = System.Windows.Visibility.Visible;
             label_Top.Content = "请扫取优惠券条码";
             lable_text.Content = "使用多功能条码枪扫取二维码或条形码";
+            barcode.Text = "";
+            barcode.Visibility = System.Windows.Visibility.Visible;
+            barcode.Focusable = true;
+            barcode.Focus();
         }
 
         private void screenTimer(object sender, EventArgs e)
@@ -207,7 +211,7 @@ namespace EvbeVio
             }
             // The JSON body is built by string concatenation. Its t_key joins the prefix "3_" with
             // the decrypted fourth entry of T_Key.
-            return GlovalVariable.superclass.POSTInterface(staticVariable.customer_Website, @"{""ticket_sn"": """ + auth_code_arr[1] + @""",""action"":""ticket/use_electronic_ticket"",""t_key"":""3_" + GlovalVariable.superclass.AESDecrypt(staticVariable.T_Key[3]) + @"""}", 3, 2, auth_code_arr[0]);
+            return GlovalVariable.superclass.POSTInterface(staticVariable.customer_Website, @"{""ticket_sn"": " + JsonConvert.ToString(auth_code_arr[1]) + @",""action"":""ticket/use_electronic_ticket"",""t_key"":""3_" + GlovalVariable.superclass.AESDecrypt(staticVariable.T_Key[3]) + @"""}", 3, 2, auth_code_arr[0]);
         }
     }
 }
