@@ -66,15 +66,28 @@ namespace EvbeVio
             // content length.
             qrCodeEncoder.QRCodeVersion = 12;
             // GB2312 encoding allows Chinese characters in the content.
-            Bitmap bt = qrCodeEncoder.Encode(barcode, System.Text.Encoding.GetEncoding("GB2312"));
-            // The System.Drawing bitmap is turned into a WPF BitmapSource through an HBITMAP
-            // handle, because a WPF Image cannot show System.Drawing bitmaps directly.
-            codeImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                bt.GetHbitmap(),
-                IntPtr.Zero,
-                System.Windows.Int32Rect.Empty,
-                BitmapSizeOptions.FromEmptyOptions());
+            using (Bitmap bt = qrCodeEncoder.Encode(barcode, System.Text.Encoding.GetEncoding("GB2312")))
+            {
+                // The System.Drawing bitmap is turned into a WPF BitmapSource through an HBITMAP
+                // handle, because a WPF Image cannot show System.Drawing bitmaps directly.
+                IntPtr hBitmap = bt.GetHbitmap();
+                try
+                {
+                    codeImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                        hBitmap,
+                        IntPtr.Zero,
+                        System.Windows.Int32Rect.Empty,
+                        BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
+            }
         }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public void OpenForm(string typename, string barcode, decimal money)
         {
