@@ -250,10 +250,11 @@ namespace EvbeVio
                 // computed from it.
                 SetValue(MoneyOrPointProperty, value);
                 money_or_point.Content = value;
-                // Estimates the text width as length × font size × 0.6 and right-aligns the text
-                // at 144. For example, "128.00" has 6 characters at size 21, so the width is 6 ×
-                // 21 × 0.6 = 75.6 and Left = 68.4.
-                Canvas.SetLeft(money_or_point, 144 - value.Length * money_or_point.FontSize * 0.6);
+                // In the collapsed layout the text sits at 3. Expanded, it estimates the text width
+                // as length × font size × 0.6 and right-aligns the text at 144. For example,
+                // "128.00" has 6 characters at size 21, so the width is 6 × 21 × 0.6 = 75.6 and
+                // Left = 68.4.
+                Canvas.SetLeft(money_or_point, (double)refund.GetValue(Canvas.LeftProperty) == 94 ? 3 : 144 - value.Length * money_or_point.FontSize * 0.6);
             }
         }
 
@@ -395,10 +396,9 @@ namespace EvbeVio
 
         private void refund_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            // Raises the event directly, so a handler must be subscribed before the label is
-            // clicked or this throws a NullReferenceException. The MouseUp also bubbles to the
+            // Raises the event only when a handler is subscribed. The MouseUp also bubbles to the
             // outer Grid, so the same click toggles the layout.
-            RefundHandlerEvent(this, e);
+            RefundHandlerEvent?.Invoke(this, e);
         }
 
         
