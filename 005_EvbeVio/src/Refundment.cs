@@ -3,9 +3,8 @@
  * server and turns the returned list into OrderDetail objects, and RefundOrder walks that list.
  * For pay_type "1" it starts a thread that refunds through the Alipay SDK, using key files found
  * under the configured certificate folder. For "2" it starts a thread that calls the WeChat Pay
- * refund API through Wxrefund. Right after each dispatch, on the calling thread and without
- * waiting for the provider, UpdateTransaction posts a new transaction record for that detail to
- * the store server.
+ * refund API through Wxrefund. When the provider reports success, that refund thread calls
+ * UpdateTransaction to post a new transaction record for that detail to the store server.
  */
 using Aop.Api;
 using Aop.Api.Request;
@@ -51,14 +50,14 @@ namespace EvbeVio
                     case "1":
 
                         // Each refund runs on its own new thread so the network call does not
-                        // block the caller. The bool that the refund method returns is dropped.
-                        new Thread(() => { RefundAlipay(orderDetail); }).Start();
+                        // block the caller. The record is posted only when the refund succeeds.
+                        new Thread(() => { if (RefundAlipay(orderDetail)) { UpdateTransaction(orderDetail); } }).Start();
 
                         break;
                     //微信
                     case "2":
 
-                        new Thread(() => { RefundWechat(orderDetail); }).Start();
+                        new Thread(() => { if (RefundWechat(orderDetail)) { UpdateTransaction(orderDetail); } }).Start();
 
                         break;
                     //银联
@@ -227,11 +226,6 @@ namespace EvbeVio
                 }
 
 
-                // Runs for every detail whatever its pay_type, immediately after any thread is
-                // started. The record is therefore posted before the provider has answered and
-                // does not depend on whether the refund succeeded.
-                UpdateTransaction(orderDetail);
-
             }
 
             return false;
@@ -370,8 +364,8 @@ namespace EvbeVio
             // Amounts arrive as yuan strings and WeChat takes integer fen: "12.50" parses to 12.5,
             // and times 100 gives 1250. A null or non-numeric string makes double.Parse throw
             // here, outside the try block below.
-            data.SetValue("total_fee", (int)(double.Parse(total_fee) * 100));//总金额
-            data.SetValue("refund_fee", (int)(double.Parse(refund_fee) * 100));//退款金额
+            data.SetValue("total_fee", (int)Math.Round(double.Parse(total_fee) * 100));//总金额
+            data.SetValue("refund_fee", (int)Math.Round(double.Parse(refund_fee) * 100));//退款金额
             // A new merchant refund number is generated on every call, so a repeated call does not
             // reuse the previous refund number.
             data.SetValue("out_refund_no", WxPayApi.WxPayApi.GenerateOutTradeNo());//商户退款单号
