@@ -89,7 +89,10 @@ namespace EvbeVio
 
                 for (int i = 0; i < search.result.Rows.Count; i++)
                 {
-                    outorderEvent(pay_type[Convert.ToInt32(search.result.Rows[i]["pay_type"])], user["order_sn"].ToString(), search.result.Rows[i]["transaction_id"].ToString(), search.result.Rows[i]["pay_money"].ToString(), search.result.Rows[i]["pay_money"].ToString(), Convert.ToInt32(search.result.Rows[i]["id"]));
+                    if (!outorderEvent(pay_type[Convert.ToInt32(search.result.Rows[i]["pay_type"])], user["order_sn"].ToString(), search.result.Rows[i]["transaction_id"].ToString(), search.result.Rows[i]["pay_money"].ToString(), search.result.Rows[i]["pay_money"].ToString(), Convert.ToInt32(search.result.Rows[i]["id"])))
+                    {
+                        return isout;
+                    }
                 }
 
                 //商品还原
@@ -336,12 +339,12 @@ namespace EvbeVio
                     "`fee_type`,`bank_type`,`time_end`,`coupon_total_money`,`coupon_count`,`coupon_id`,`coupon_fee_money`," +
                     "`customer_flag`,`company_flag`,`store_flag`,`collect_flag`,`ladbrand_flag`,`file_flag`)VALUES('"
 
-                    + transaction.order_sn + "'," + transaction.pay_money + "," + transaction.pay_point + ",'" + transaction.pay_type + "','" + transaction.pay_style + "','" +
+                    + SqlEscape(transaction.order_sn) + "'," + transaction.pay_money + "," + transaction.pay_point + ",'" + transaction.pay_type + "','" + transaction.pay_style + "','" +
                     transaction.pay_status + "','" + transaction.company + "','" + transaction.filale + "','" + transaction.store + "','" + transaction.cashier + "','"
                      + transaction.store_name + "','" + transaction.store_country + "','"
                      + transaction.store_province + "','" + transaction.store_city + "','" + transaction.store_area + "','" + transaction.store_address + "','" + transaction.store_tel + "','" + transaction.store_gps_x + "','" + transaction.store_gps_y + "', '"
                      + transaction.store_ip + "','" + transaction.sales_user + "','" + transaction.store_manager_user + "','" + transaction.sales_guide_user + "','" + transaction.sales_name + "','" + transaction.sales_url + "','" + transaction.store_manager_name + "','" + transaction.sales_guide_name + "','"
-                     + transaction.member_id + "','" + transaction.member_name + "','" + transaction.member_mobile + "','" + transaction.member_url + "','" + transaction.transaction_id + "', '" + transaction.device_info + "', '" + transaction.appid + "', '" + transaction.mch_id + "', '"
+                     + SqlEscape(transaction.member_id) + "','" + transaction.member_name + "','" + transaction.member_mobile + "','" + transaction.member_url + "','" + transaction.transaction_id + "', '" + transaction.device_info + "', '" + transaction.appid + "', '" + transaction.mch_id + "', '"
                      + transaction.trade_type + "', '" + transaction.fee_type + "', '" + transaction.bank_type + "', '" + Convert.ToInt32((DateTime.Now - DateStart).TotalSeconds) + "', '" + transaction.coupon_total_money + "', '" + transaction.coupon_count + "', '"
                      + transaction.coupon_id + "', '" + transaction.coupon_fee_money + "', '"
                      + transaction.customer_flag + "', '" + transaction.company_flag + "', '" + transaction.store_flag + "', '" + transaction.collect_flag + "', '" + transaction.ladbrand_flag + "', '" + transaction.file_flag + "')").message != "false")
@@ -603,6 +606,13 @@ namespace EvbeVio
             return value.Replace("\\", "\\\\").Replace("'", "''");
         }
 
+        private static string LogContent(JObject json)
+        {
+            JObject copy = (JObject)json.DeepClone();
+            copy.Remove("t_key");
+            return SqlEscape(copy.ToString());
+        }
+
         /// <summary>
         /// 流水退款
         /// </summary>
@@ -726,8 +736,7 @@ namespace EvbeVio
                     RouteModel routeResult = RouteOperator.GetServerRouteByid(BuyVipInfo.VIP_Card.Substring(0, 4));
                     string url = routeResult.url;
                     Refund = sclass.POSTInterface(url, "{\"transaction_id\":\"" + transaction_id + "\",\"out_refund_no\":\"" + outrefundno + "\",\"total_fee\":\"" + total_fee + "\",\"refund_fee\":\"" + refund_fee + "\",\"action\":\"transactions/refund\",\"t_key\":\"3_" + sclass.AESDecrypt(staticVariable.T_Key[3]) + "\"}", 3, 2, BuyVipInfo.VIP_Card).result;
-                    Convert.ToInt32(Refund["status"]);
-                    result = true;
+                    result = Convert.ToInt32(Refund["status"]) == 1;
                 }
             }
             //会员卡支付
@@ -883,13 +892,13 @@ namespace EvbeVio
                 }
                 else
                 {
-                    sclass.InsertMySQL("insert into `cashier_recharge_log` (`type`,`code`,`datetime`,`error_info`,`url`,`content`,`process`,`service`,`dataname`) values ('1','" + RefundBank["code"] + "','" + DateTime.Now.ToString() + "','" + RefundBank["message"] + "','" + url + "','" + Json + "','" + index + "','2','" + Json["member_id"] + "')");
+                    sclass.InsertMySQL("insert into `cashier_recharge_log` (`type`,`code`,`datetime`,`error_info`,`url`,`content`,`process`,`service`,`dataname`) values ('1','" + SqlEscape(Convert.ToString(RefundBank["code"])) + "','" + DateTime.Now.ToString() + "','" + SqlEscape(Convert.ToString(RefundBank["message"])) + "','" + url + "','" + LogContent(Json) + "','" + index + "','2','" + SqlEscape(Convert.ToString(Json["member_id"])) + "')");
                     return "{\"status\":\"0\",\"message\":\"" + RefundBank["message"] + "\"}";
                 }
             }
             else
             {
-                sclass.InsertMySQL("insert into `cashier_recharge_log` (`type`,`code`,`datetime`,`error_info`,`url`,`content`,`process`) values ('1','" + bank["code"] + "','" + DateTime.Now.ToString() + "','" + bank["message"] + "','" + staticVariable.Store_Website + "','" + Json + "','" + index + "')");
+                sclass.InsertMySQL("insert into `cashier_recharge_log` (`type`,`code`,`datetime`,`error_info`,`url`,`content`,`process`) values ('1','" + SqlEscape(Convert.ToString(bank["code"])) + "','" + DateTime.Now.ToString() + "','" + SqlEscape(Convert.ToString(bank["message"])) + "','" + staticVariable.Store_Website + "','" + LogContent(Json) + "','" + index + "')");
                 return "{\"status\":\"0\",\"message\":\"" + bank["message"] + "\"}";
             }
         }
