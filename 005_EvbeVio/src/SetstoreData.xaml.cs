@@ -317,10 +317,14 @@ namespace EvbeVio
 
         /// <summary>
         /// Only icons 0 and 1 have setup pages; every other index returns before any slide. This
-        /// path does not set menucick.
+        /// path sets menucick only when it starts a slide, and does nothing while one runs.
         /// </summary>
         private void AccountEvent(int index)
         {
+            if (menucick)
+            {
+                return;
+            }
             if (frame != null)
             {
                 frame.RemoveBackEntry();
@@ -342,6 +346,7 @@ namespace EvbeVio
                 default:
                     return;
             }
+            menucick = true;
             SlideToNextPanel();
         }
 
