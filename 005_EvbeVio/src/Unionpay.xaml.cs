@@ -29,8 +29,9 @@ namespace EvbeVio
     public partial class Unionpay : Page
     {
         /// <summary>
-        /// Each thread field is aborted before it is replaced, so a new payment run stops an
-        /// earlier thread of the same kind still running.
+        /// Api_Thread and Company_Thread are aborted before they are replaced, so a new payment run
+        /// stops an earlier thread of the same kind still running; a new MainPay_Thread first waits
+        /// for the earlier one to finish.
         /// </summary>
         System.Threading.Thread MainPay_Thread;
         System.Threading.Thread Company_Thread;
@@ -88,7 +89,7 @@ namespace EvbeVio
             request.OperationNo = "0|";//0表示支付，1表示撤销
             // Amount in fen, zero-padded to 12 digits: "￥12.50" gives 12.5 × 100 = 1250, which
             // becomes "000000001250|".
-            request.TransAmount = ((Convert.ToSingle(ModifyMoney.Text.Substring(1)) * 100).ToString()).PadLeft(12, '0') + "|";//金额
+            request.TransAmount = ((Convert.ToDecimal(ModifyMoney.Text.Substring(1)) * 100).ToString("0")).PadLeft(12, '0') + "|";//金额
             request.Cashier = "000000|";
             // The last seven characters of trade_no serve as both transaction and reference
             // number, which needs trade_no to be at least seven long.
@@ -188,9 +189,8 @@ namespace EvbeVio
                         GlovalVariable.BuyPay.transaction_list.Add(TransactionList);
                         sendmainHandler(108, typeName, order_sn, PayMoney);
 
-                        if (MainPay_Thread != null)
-                            MainPay_Thread.Abort();
-                        MainPay_Thread = new Thread(UpdateInfo) { IsBackground = true };
+                        Thread previousPay_Thread = MainPay_Thread;
+                        MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); }) { IsBackground = true };
                         MainPay_Thread.Start();
                     }
                 }
@@ -401,6 +401,7 @@ namespace EvbeVio
             // server route, and the card is passed to the post.
             if (GlovalVariable.vip_card != null)
             {
+                Api_Thread.Join();
                 transaction.trade_type = "1";
                 transaction.t_key = "3_" + new superClass().AESDecrypt(staticVariable.T_Key[3]);
                 GlovalVariable.superclass.POSTInterfaceTop(RouteOperator.GetServerRouteByid(GlovalVariable.vip_card.Substring(0, 4)).url, JsonConvert.SerializeObject(transaction), 3, 2, GlovalVariable.vip_card);
