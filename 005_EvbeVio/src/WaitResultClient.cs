@@ -32,8 +32,16 @@ namespace EvbeVio
             // Each call gets its own channel, closed right after the send, so nothing stays open
             // between results.
             IWaitResult channel = ChannelFactory.CreateChannel();
-            channel.SetPayResult(result);
-            ((ICommunicationObject)channel).Close();
+            try
+            {
+                channel.SetPayResult(result);
+                ((ICommunicationObject)channel).Close();
+            }
+            catch
+            {
+                ((ICommunicationObject)channel).Abort();
+                throw;
+            }
         }
 
 
