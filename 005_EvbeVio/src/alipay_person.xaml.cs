@@ -114,10 +114,10 @@ namespace EvbeVio
                     GlovalVariable.BuyPay.transaction_list.Add(list);
                     //主界面-关闭付款窗口按钮
                     sendmainHandler(108, typeName, order_sn, PayMoney, 0, "", "");
-                    // Any earlier recording thread is aborted, so a repeated press leaves a single
-                    // UpdateInfo running.
-                    if (MainPay_Thread != null) { this.MainPay_Thread.Abort(); }
-                    MainPay_Thread = new Thread(new ThreadStart(this.UpdateInfo));
+                    // A new recording thread first waits for any earlier one to finish, so a
+                    // repeated press records each sale in turn.
+                    Thread previousPay_Thread = MainPay_Thread;
+                    MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); this.UpdateInfo(); });
                     MainPay_Thread.IsBackground = true; MainPay_Thread.Start();
                 }
                 else
@@ -309,6 +309,7 @@ namespace EvbeVio
             // record goes there with trade_type "1" on this thread.
             if (GlovalVariable.vip_card != null)
             {
+                Api_Thread.Join();
                 transaction.trade_type = "1";
                 transaction.t_key = "3_" + new SuperClass.superClass().AESDecrypt(SuperClass.staticVariable.T_Key[3]);
                 GlovalVariable.superclass.POSTInterfaceTop(RouteOperator.GetServerRouteByid(GlovalVariable.vip_card.Substring(0, 4)).url, Newtonsoft.Json.JsonConvert.SerializeObject(transaction), 3, 2, GlovalVariable.vip_card);
