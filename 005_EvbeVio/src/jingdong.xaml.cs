@@ -37,7 +37,8 @@ namespace EvbeVio
         private string typeName = "jingdong";
         /// <summary>
         /// Besides choosing the ticket template in GetPrintType, this value is the order_no in
-        /// every provider request, and it is reused as cancel_no and refund_no.
+        /// every provider request, and it is reused as cancel_no and refund_no. When it is empty,
+        /// trade_no takes its place (RequestOrderNo).
         /// </summary>
         private string order_sn = "";//增加订单号支持指定模式，为""默认生成x-z-完成模式，非空则为x-z-提交模式   
         /// <summary>
@@ -573,13 +574,13 @@ namespace EvbeVio
             // Every request in this class signs its parameters as name=value pairs sorted by name
             // and joined with "&", with the key appended by md5LowerCase. A field added to the
             // form must be added to this string in the same order.
-            string text = "merchant_no=" + merchant_no + "&order_no=" + order_sn;
+            string text = "merchant_no=" + merchant_no + "&order_no=" + RequestOrderNo();
             string sign = this.md5LowerCase(text, key);
             Encoding encode = Encoding.GetEncoding("UTF-8");
 
             IDictionary<string, string> formData = new Dictionary<string, string>();
             formData.Add("merchant_no", merchant_no);
-            formData.Add("order_no", order_sn);
+            formData.Add("order_no", RequestOrderNo());
             formData.Add("sign", sign);
 
 
@@ -672,16 +673,16 @@ namespace EvbeVio
             string key = "YOUR_SIGN_KEY";
             // PayMoney goes through the same default ToString here and in the form field, so the
             // signed text and the posted value match. For example, 12.50m gives "12.50".
-            string text = "amount=" + PayMoney + "&cancel_no=" + order_sn + "&merchant_no=" + merchant_no + "&order_no=" + order_sn;
+            string text = "amount=" + PayMoney + "&cancel_no=" + RequestOrderNo() + "&merchant_no=" + merchant_no + "&order_no=" + RequestOrderNo();
 
             string sign = this.md5LowerCase(text, key);
             Encoding encode = Encoding.GetEncoding("UTF-8");
 
             IDictionary<string, string> formData = new Dictionary<string, string>();
             formData.Add("amount", PayMoney.ToString());
-            formData.Add("cancel_no", order_sn);
+            formData.Add("cancel_no", RequestOrderNo());
             formData.Add("merchant_no", merchant_no);
-            formData.Add("order_no", order_sn);
+            formData.Add("order_no", RequestOrderNo());
             formData.Add("sign", sign);
 
             return GlovalVariable.superclass.POSTInterface_JD(url, formData, encode);
@@ -690,12 +691,12 @@ namespace EvbeVio
         //反向撤销
         private FeedBack<JObject> refund_fee()
         {
-            // Requests a refund of the full PayMoney. It reuses order_sn as the refund number and
-            // passes a loopback notify_url.
+            // Requests a refund of the full PayMoney. It reuses the order number as the refund
+            // number and passes a loopback notify_url.
             string merchant_no = "YOUR_MERCHANT_NO";
             string url = "https://payscc.jdpay.com/order/refund";
             string key = "YOUR_SIGN_KEY";
-            string text = "amount=" + PayMoney + "&merchant_no=" + merchant_no + "&notify_url=http://127.0.0.1&order_no=" + order_sn + "&refund_no=" + order_sn;
+            string text = "amount=" + PayMoney + "&merchant_no=" + merchant_no + "&notify_url=http://127.0.0.1&order_no=" + RequestOrderNo() + "&refund_no=" + RequestOrderNo();
 
             string sign = this.md5LowerCase(text, key);
             Encoding encode = Encoding.GetEncoding("UTF-8");
@@ -704,8 +705,8 @@ namespace EvbeVio
             formData.Add("amount", PayMoney.ToString());
             formData.Add("merchant_no", merchant_no);
             formData.Add("notify_url", "http://127.0.0.1");
-            formData.Add("order_no", order_sn);
-            formData.Add("refund_no", order_sn);
+            formData.Add("order_no", RequestOrderNo());
+            formData.Add("refund_no", RequestOrderNo());
             formData.Add("sign", sign);
 
             return GlovalVariable.superclass.POSTInterface_JD(url, formData, encode);
@@ -845,7 +846,7 @@ namespace EvbeVio
             string url = "https://payscc.jdpay.com/req/code";//URI地址
             long expire = 1;
             string key = "YOUR_SIGN_KEY";
-            string text = "amount=" + PayMoney + "&expire=" + expire + "&merchant_no=" + merchant_no + "&order_no=" + order_sn + "&trade_name=LEAD";
+            string text = "amount=" + PayMoney + "&expire=" + expire + "&merchant_no=" + merchant_no + "&order_no=" + RequestOrderNo() + "&trade_name=LEAD";
 
             string sign = this.md5LowerCase(text, key);
 
@@ -853,7 +854,7 @@ namespace EvbeVio
 
             IDictionary<string, string> formData = new Dictionary<string, string>();
             formData.Add("merchant_no", merchant_no);
-            formData.Add("order_no", order_sn);
+            formData.Add("order_no", RequestOrderNo());
             formData.Add("amount", "" + PayMoney);
             formData.Add("trade_name", "LEAD");
             formData.Add("expire", "" + expire);
@@ -864,6 +865,12 @@ namespace EvbeVio
         }
 
 
+
+        //请求使用的订单号
+        private string RequestOrderNo()
+        {
+            return order_sn == "" ? trade_no : order_sn;
+        }
 
         //京东生成MD5
         public string md5LowerCase(string text, string salt)
@@ -977,7 +984,7 @@ namespace EvbeVio
             string merchant_no = "YOUR_MERCHANT_NO";
             string url = "https://pcplatform.jdpay.com/api/pay";//URI地址
             string key = "YOUR_SIGN_KEY";
-            string text = "amount=" + PayMoney + "&merchant_no=" + merchant_no + "&notify_url=http://127.0.0.1&order_no=" + order_sn + "&seed=" + auth_code;
+            string text = "amount=" + PayMoney + "&merchant_no=" + merchant_no + "&notify_url=http://127.0.0.1&order_no=" + RequestOrderNo() + "&seed=" + auth_code;
 
             string sign = this.md5LowerCase(text, key);
 
@@ -987,7 +994,7 @@ namespace EvbeVio
             formData.Add("amount", "" + PayMoney);
             formData.Add("merchant_no", merchant_no);
             formData.Add("notify_url", "http://127.0.0.1");
-            formData.Add("order_no", order_sn);
+            formData.Add("order_no", RequestOrderNo());
             formData.Add("seed", auth_code);
             formData.Add("sign", sign);
 
