@@ -96,6 +96,10 @@ namespace EvbeVio
         /// </summary>
         private Thread transaction_thread = null;
         private Thread shopping_thread = null;
+        /// <summary>
+        /// Held while the shared info object's request fields are set and serialised.
+        /// </summary>
+        private readonly object info_lock = new object();
         #endregion
 
         /// <summary>
@@ -580,13 +584,18 @@ namespace EvbeVio
             // Requests today's summary from start_time to end_time; at this point start_time still
             // equals day_time. Each summary method sets every request field it relies on, because
             // the info object is shared with the other threads.
-            info.time_start = PublicEvevt.GetTimeStamp(start_time);
-            info.time_end = PublicEvevt.GetTimeStamp(end_time);
-            info.action = "transactions/transaction_report";
-            info.t_key = PublicEvevt.GetTKey();
+            string request_body;
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(start_time);
+                info.time_end = PublicEvevt.GetTimeStamp(end_time);
+                info.action = "transactions/transaction_report";
+                info.t_key = PublicEvevt.GetTKey();
+                request_body = JsonConvert.SerializeObject(info);
+            }
             // POSTInterface returns status, result and message. The request body is serialised
             // right here, so later writes to info by other threads cannot change this request.
-            FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(info), GlovalVariable.process, 0, "0");
+            FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             double combined_money = 0; //今日总收入;
             // The seven-day load starts only after this request has been sent. The chain today,
             // week, month, quarter keeps one summary request at a time on the shared info object.
@@ -679,11 +688,16 @@ namespace EvbeVio
         {
             // Seven-day request, same shape as the today request but starting at week_time.
             // dt_week is not bound here; Report_Info binds it when the seven-day button is chosen.
-            info.time_start = PublicEvevt.GetTimeStamp(week_time);
-            info.time_end = PublicEvevt.GetTimeStamp(end_time);
-            info.action = "transactions/transaction_report";
-            info.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(info), GlovalVariable.process, 0, "0");
+            string request_body;
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(week_time);
+                info.time_end = PublicEvevt.GetTimeStamp(end_time);
+                info.action = "transactions/transaction_report";
+                info.t_key = PublicEvevt.GetTKey();
+                request_body = JsonConvert.SerializeObject(info);
+            }
+            FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             double combined_money = 0; //总收入
             
                 // Continues the chain to the month load, once this request has gone out.
@@ -747,11 +761,16 @@ namespace EvbeVio
         private void ChartInfo_month()
         {
             // Month request, from the first of the month to end_time.
-            info.time_start = PublicEvevt.GetTimeStamp(month_time);
-            info.time_end = PublicEvevt.GetTimeStamp(end_time);
-            info.action = "transactions/transaction_report";
-            info.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(info), GlovalVariable.process, 0, "0");
+            string request_body;
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(month_time);
+                info.time_end = PublicEvevt.GetTimeStamp(end_time);
+                info.action = "transactions/transaction_report";
+                info.t_key = PublicEvevt.GetTKey();
+                request_body = JsonConvert.SerializeObject(info);
+            }
+            FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             double combined_money = 0; //总收入
 
             // Starts the quarter load, the last link in the chain.
@@ -814,11 +833,16 @@ namespace EvbeVio
         {
             // Quarter request, from quarter_time to end_time. This is the last link, so it starts
             // no further thread.
-            info.time_start = PublicEvevt.GetTimeStamp(quarter_time);
-            info.time_end = PublicEvevt.GetTimeStamp(end_time);
-            info.action = "transactions/transaction_report";
-            info.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(info), GlovalVariable.process, 0, "0");
+            string request_body;
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(quarter_time);
+                info.time_end = PublicEvevt.GetTimeStamp(end_time);
+                info.action = "transactions/transaction_report";
+                info.t_key = PublicEvevt.GetTKey();
+                request_body = JsonConvert.SerializeObject(info);
+            }
+            FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             double combined_money = 0; //总收入
 
             // Placeholders seeded before the result is applied.
@@ -876,11 +900,16 @@ namespace EvbeVio
             pd = true;
             // The request also carries page, page_size, keyword and trade_type from the shared
             // info object, as set by whichever handler started this load.
-            info.time_start = PublicEvevt.GetTimeStamp(start_time);
-            info.time_end = PublicEvevt.GetTimeStamp(end_time);
-            info.action = "transactions/get_transaction_records_list";
-            info.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> transactions_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(info), GlovalVariable.process, 0, "0");
+            string request_body;
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(start_time);
+                info.time_end = PublicEvevt.GetTimeStamp(end_time);
+                info.action = "transactions/get_transaction_records_list";
+                info.t_key = PublicEvevt.GetTKey();
+                request_body = JsonConvert.SerializeObject(info);
+            }
+            FeedBack<JObject> transactions_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             // Clearing pd right after the call reopens the gate even if the parsing below fails.
             pd = false;
             // The search keyword is one-shot: it is cleared after each request, so the next flip
@@ -1124,12 +1153,17 @@ namespace EvbeVio
             // Runs on the UI thread from the grid selection handler. It fetches one record through
             // the list endpoint, with info.keyword already set to the selected order number, and
             // takes the first list entry as the match.
-            info.time_start = PublicEvevt.GetTimeStamp(start_time);
-            info.time_end = PublicEvevt.GetTimeStamp(end_time);
-            info.action = "transactions/get_transaction_records_list";
-            info.t_key = PublicEvevt.GetTKey();
+            string request_body;
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(start_time);
+                info.time_end = PublicEvevt.GetTimeStamp(end_time);
+                info.action = "transactions/get_transaction_records_list";
+                info.t_key = PublicEvevt.GetTKey();
+                request_body = JsonConvert.SerializeObject(info);
+            }
             // The call is made directly on the UI thread, so the window waits until it returns.
-            FeedBack<JObject> transactions_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(info), GlovalVariable.process, 0, "0");
+            FeedBack<JObject> transactions_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             // Resets the trade filter and the keyword after the request, so the next list load is
             // unfiltered.
             info.trade_type = 0;
@@ -1188,13 +1222,18 @@ namespace EvbeVio
         {
             // Same in-flight gate as Transaction_Info, for the order list.
             pd = true;
-            info.time_start = PublicEvevt.GetTimeStamp(start_time);
-            info.time_end = PublicEvevt.GetTimeStamp(end_time);
-            // Order list endpoint. It uses the same start_time window, page, page_size and keyword
-            // fields as the transaction list.
-            info.action = "order/get_store_order_detail";
-            info.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> orders_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(info), GlovalVariable.process, 0, "0");
+            string request_body;
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(start_time);
+                info.time_end = PublicEvevt.GetTimeStamp(end_time);
+                // Order list endpoint. It uses the same start_time window, page, page_size and keyword
+                // fields as the transaction list.
+                info.action = "order/get_store_order_detail";
+                info.t_key = PublicEvevt.GetTKey();
+                request_body = JsonConvert.SerializeObject(info);
+            }
+            FeedBack<JObject> orders_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             pd = false;
             // The keyword is cleared after each request, so a search affects one load only.
             info.keyword = "";
@@ -1333,13 +1372,18 @@ namespace EvbeVio
             // Called on the UI thread, with info.order_sn set by the shopping grid handler. The
             // response carries the order header, the goods lines in detail and the payments in
             // transactions.
-            info.time_start = PublicEvevt.GetTimeStamp(start_time);
-            info.time_end = PublicEvevt.GetTimeStamp(end_time);
-            info.action = "order/get_order_goods_detail";
-            info.t_key = PublicEvevt.GetTKey();
+            string request_body;
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(start_time);
+                info.time_end = PublicEvevt.GetTimeStamp(end_time);
+                info.action = "order/get_order_goods_detail";
+                info.t_key = PublicEvevt.GetTKey();
+                request_body = JsonConvert.SerializeObject(info);
+            }
             // Synchronous call on the UI thread. The order overlay is already visible while it
             // runs.
-            FeedBack<JObject> oders_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(info), GlovalVariable.process, 0, "0");
+            FeedBack<JObject> oders_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             // order_sn is cleared once the request has been serialised, so it does not ride along
             // on later requests.
             info.order_sn = "";
@@ -1971,6 +2015,7 @@ namespace EvbeVio
                 // Resets the previously highlighted button, then records the new one.
                 report.Background = colorbutton;
                 report = report_1;
+                report.Background = colorful;
             }
             else if (index == 2)
             {
@@ -1995,6 +2040,7 @@ namespace EvbeVio
                 }
                 report.Background = colorbutton;
                 report = report_2;
+                report.Background = colorful;
             }
             else if (index == 3)
             {
@@ -2019,6 +2065,7 @@ namespace EvbeVio
                 }
                 report.Background = colorbutton;
                 report = report_3;
+                report.Background = colorful;
             }
             else if (index == 4)
             {
@@ -2043,6 +2090,7 @@ namespace EvbeVio
                 }
                 report.Background = colorbutton;
                 report = report_4;
+                report.Background = colorful;
             }
             #region
             else if (index == 5)
@@ -2799,8 +2847,8 @@ namespace EvbeVio
             {
                 // The keyword is matched exactly, after escaping, against order_sn or
                 // transaction_id.
-                trsc_sql = "select `order_sn`,`pay_money`,`pay_point`,`pay_type`,`fee_type`,`trade_type`,`pay_status`,`time_end` from `cashier_transaction_records` where `time_end` >=" + PublicEvevt.GetTimeStamp(start_time) + " and `time_end` <=" + PublicEvevt.GetTimeStamp(end_time) + " and `order_sn` = '" + SqlEscape(info.keyword) + "' or `transaction_id` = '" + SqlEscape(info.keyword) + "'";
-                trcs_count = "select count(`id`) from `cashier_transaction_records` where `time_end` >=" + PublicEvevt.GetTimeStamp(start_time) + " and `time_end` <=" + PublicEvevt.GetTimeStamp(end_time) + " and `order_sn` = '" + SqlEscape(info.keyword) + "' or `transaction_id` = '" + SqlEscape(info.keyword) + "'";
+                trsc_sql = "select `order_sn`,`pay_money`,`pay_point`,`pay_type`,`fee_type`,`trade_type`,`pay_status`,`time_end` from `cashier_transaction_records` where `time_end` >=" + PublicEvevt.GetTimeStamp(start_time) + " and `time_end` <=" + PublicEvevt.GetTimeStamp(end_time) + " and (`order_sn` = '" + SqlEscape(info.keyword) + "' or `transaction_id` = '" + SqlEscape(info.keyword) + "')";
+                trcs_count = "select count(`id`) from `cashier_transaction_records` where `time_end` >=" + PublicEvevt.GetTimeStamp(start_time) + " and `time_end` <=" + PublicEvevt.GetTimeStamp(end_time) + " and (`order_sn` = '" + SqlEscape(info.keyword) + "' or `transaction_id` = '" + SqlEscape(info.keyword) + "')";
                 dt_trsc = GlovalVariable.superclass.SelectMySQL(trsc_sql);
                 dt_trsc_count = GlovalVariable.superclass.SelectMySQL(trcs_count);
             }
