@@ -506,7 +506,7 @@ namespace EvbeVio
         {
             this.Dispatcher.Invoke(new Action(delegate
             {
-                if (barcode.Text == null && barcode.Text == "")
+                if (barcode.Text == null || barcode.Text == "")
                 {
                     sendmainHandler(104, "weixin://wxpay/bizpayurl?pr=Example1");
                 }
@@ -558,7 +558,13 @@ namespace EvbeVio
             this.Dispatcher.Invoke(new Action(delegate
             {
                 // Re-reads the box at confirm time, after the cap has been applied.
-                returnpayinfo.refund_fee = Convert.ToDecimal(ModifyMoney.Text.Substring(1));
+                decimal refundFee;
+                if (ModifyMoney.Text.Length <= 1 || !decimal.TryParse(ModifyMoney.Text.Substring(1), out refundFee))
+                {
+                    sendmainHandler(104, "请输入退款金额");
+                    return;
+                }
+                returnpayinfo.refund_fee = refundFee;
                 if (returnpayinfo.out_trade_no == null || returnpayinfo.out_trade_no == "")
                 {
                     FeedBack<JObject> fb = UpdateTransaction();
@@ -777,7 +783,13 @@ namespace EvbeVio
         {
             this.Dispatcher.Invoke(new Action(delegate
             {
-                returnpayinfo.refund_fee = Convert.ToDecimal(ModifyMoney.Text.Substring(1));
+                decimal refundFee;
+                if (ModifyMoney.Text.Length <= 1 || !decimal.TryParse(ModifyMoney.Text.Substring(1), out refundFee))
+                {
+                    sendmainHandler(104, "请输入退款金额");
+                    return;
+                }
+                returnpayinfo.refund_fee = refundFee;
                 // Amounts are passed as decimal strings in yuan and turned into fen inside
                 // Wxrefund.
                 FeedBack<JObject> fb = Wxrefund(returnpayinfo.transaction_id, returnpayinfo.out_trade_no, returnpayinfo.total_fee.ToString(), returnpayinfo.refund_fee.ToString());
@@ -869,7 +881,7 @@ namespace EvbeVio
         {
             this.Dispatcher.Invoke(new Action(delegate
             {
-                if (barcode.Text == null && barcode.Text == "")
+                if (barcode.Text == null || barcode.Text == "")
                 {
                     sendmainHandler(104, "weixin://wxpay/bizpayurl?pr=Example1");
                 }
