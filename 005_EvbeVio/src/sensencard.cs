@@ -168,6 +168,14 @@ namespace EvbeVio
             }
 
 
+            uint balance;
+            st = mifareone.rf_readval(icdev, (sec * 4) + 2, out balance);
+            if (st != 0 || balance < value)
+            {
+                msg = "消费失败";
+                return result;
+            }
+
             st = mifareone.rf_decrement(icdev, (sec * 4) + 2, value);
             if (st != 0)
             {
@@ -252,6 +260,14 @@ namespace EvbeVio
                 return result;
             }
 
+
+            uint balance;
+            st = mifareone.rf_readval(icdev, (sec * 4) + 0, out balance);
+            if (st != 0 || balance < value)
+            {
+                msg = "消费失败";
+                return result;
+            }
 
             st = mifareone.rf_decrement(icdev, (sec * 4) + 0, value);
             if (st != 0)
