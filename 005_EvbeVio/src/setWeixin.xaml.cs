@@ -394,6 +394,12 @@ namespace EvbeVio
                         back.result = JObject.Parse(result.ToJson());
                         back.message = "获取成功";
                     }
+                    else
+                    {
+                        back.status = false;
+                        back.result = JObject.Parse(result.ToJson());
+                        back.message = result.GetValue("err_code_des").ToString();
+                    }
                 }
                 else
                 {
@@ -685,6 +691,7 @@ namespace EvbeVio
                 myWebClient.UploadFileCompleted += (s, args)=>
                 {
                     MyUploadFileCompleted((Button)sender, s, args);
+                    myWebClient.Dispose();
                 };//请求完成时执行
             }
             else
@@ -811,7 +818,7 @@ namespace EvbeVio
             {
                 // Expects the reply to contain pay_sets.personal_collect_img; an empty or missing
                 // image value leaves the local settings unchanged.
-                JToken token = back.result["pay_sets"]["personal_collect_img"];
+                JToken token = back.result.SelectToken("pay_sets.personal_collect_img");
                 if (token != null && !string.IsNullOrEmpty(token.ToString()))
                 {
                     setupSystem.setupsystem.weixin_code = token.ToString();
