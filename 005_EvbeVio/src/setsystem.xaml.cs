@@ -63,8 +63,7 @@ namespace EvbeVio
                     R1.Width = (SetupSystem.setupSystem.setupsystem.pay_money_point.x2 - SetupSystem.setupSystem.setupsystem.pay_money_point.x1) * width; ;
                     R1.Height = (SetupSystem.setupSystem.setupsystem.pay_money_point.y2 - SetupSystem.setupSystem.setupsystem.pay_money_point.y1) * height; ;
                     R1.Visibility = Visibility.Visible;
-                    // Only the opened branch sets the check box; the closed branch leaves it as it
-                    // is.
+                    // The opened branch ticks the check box; the closed branch clears it.
                     checkBox1.IsChecked = true;
 
                     // Exactly one label of each pair is enabled: "change" when the area is on,
@@ -80,6 +79,7 @@ namespace EvbeVio
                 else
                 {
                     R1.Visibility = Visibility.Collapsed;
+                    checkBox1.IsChecked = false;
                     SetArea_Money_change.Style = (Style)this.FindResource("LabelStyleIsFalse");
                     SetArea_Money_set.Style = (Style)this.FindResource("LabelStyleIsTrue");
 
@@ -107,6 +107,7 @@ namespace EvbeVio
                 else
                 {
                     R2.Visibility = Visibility.Collapsed;
+                    checkBox2.IsChecked = false;
                     SetArea_Orderno_change.Style = (Style)this.FindResource("LabelStyleIsFalse");
                     SetArea_Orderno_set.Style = (Style)this.FindResource("LabelStyleIsTrue");
 
@@ -133,6 +134,7 @@ namespace EvbeVio
                 else
                 {
                     R3.Visibility = Visibility.Collapsed;
+                    checkBox3.IsChecked = false;
                     SetArea_Point_change.Style = (Style)this.FindResource("LabelStyleIsFalse");
                     SetArea_Point_set.Style = (Style)this.FindResource("LabelStyleIsTrue");
 
@@ -159,6 +161,7 @@ namespace EvbeVio
                 else
                 {
                     R4.Visibility = Visibility.Collapsed;
+                    checkBox4.IsChecked = false;
                     SetArea_Num_change.Style = (Style)this.FindResource("LabelStyleIsFalse");
                     SetArea_Num_set.Style = (Style)this.FindResource("LabelStyleIsTrue");
 
