@@ -575,7 +575,7 @@ namespace EvbeVio
         {
             PayInfo_zhongan payinfo = new PayInfo_zhongan();
 
-            payinfo.partnerOrderId = order_sn;
+            payinfo.partnerOrderId = order_sn == "" ? trade_no : order_sn;
 
             payinfo.action = "zhongan_api_md/is_scanning";
 
@@ -804,7 +804,7 @@ namespace EvbeVio
         private FeedBack<JObject> NetGetPaycode()
         {
             PayInfo_zhongan payinfo = new PayInfo_zhongan();
-            payinfo.partnerOrderId = order_sn;
+            payinfo.partnerOrderId = order_sn == "" ? trade_no : order_sn;
             payinfo.orderName = SuperClass.staticVariable.license.store_name;
             payinfo.partnerMerId = "10000001";
             payinfo.partnerMerName = "DemoMerchant";
@@ -968,6 +968,7 @@ namespace EvbeVio
                 else if (callbackinfo.code == 10003)//等待用户付款
                 {
                     //监听支付结果
+                    string paid_trade_no = this.trade_no;
                     FeedBack<JObject> monitor = MonitorPayStatus((fb.result["transaction_id"]).ToString());
                     if (monitor.status)
                     {
@@ -979,8 +980,18 @@ namespace EvbeVio
                         new Action(() =>
                         {
                             UI_SuccessPay();
+                            this.sendmainHandler(106, this.typeName, order_sn, PayMoney);
                         }));
 
+                        BuyMoneyList S = new BuyMoneyList();
+                        S.out_trade_no = paid_trade_no;
+                        S.transaction_id = callbackinfo.trade_no;
+                        S.typename = typeName;
+                        S.trade_type = true;//收款
+                        S.pay_type = PayType;
+                        S.pay_time = DateTime.Now;
+                        S.money = PayMoney;
+                        GlovalVariable.BuyPay.transaction_list.Add(S);
                         if (!GlovalVariable.softvison)
                         {
                             FeedBack<JObject> checkprint = PublicEvevt.CheckPrinter();
@@ -1007,6 +1018,15 @@ namespace EvbeVio
                             this.sendmainHandler(104, monitor.message);//返回主页面
                         }));
                     }
+                }
+                else
+                {
+                    Dispatcher.Invoke(
+                    new Action(() =>
+                    {
+                        this.BackHome();
+                        this.sendmainHandler(104, callbackinfo.msg);//返回主页面
+                    }));
                 }
             }
             else
