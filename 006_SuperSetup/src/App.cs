@@ -19,9 +19,8 @@ namespace SuperSetup
                 if ((process.Id != current.Id) && ((process.StartTime - current.StartTime).TotalMilliseconds <= 0.0))
                 {
                     process.Kill();
-                    // Only the first such copy is killed, and returning here also skips the
-                    // EvbeVio prompt.
-                    return;
+                    // Only the first such copy is killed.
+                    break;
                 }
             }
             KillExecute("EvbeVio");
