@@ -358,8 +358,10 @@ namespace EvbeVio
         {
             if (image == "")
             {
-                this.UI_vipimage.Source = Imaging.CreateBitmapSourceFromHBitmap(Resource.default_vipimage.GetHbitmap(), IntPtr.Zero,
+                IntPtr hBitmap = Resource.default_vipimage.GetHbitmap();
+                this.UI_vipimage.Source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                     System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                NativeMethods.DeleteObject(hBitmap);
             }
             else {
                 this.UI_vipimage.Source = new BitmapImage(new Uri(image, UriKind.RelativeOrAbsolute));
@@ -377,12 +379,16 @@ namespace EvbeVio
         {
             if (vipLogin_info.avatar == "")
             {
-                this.UI_vipimage.Source = Imaging.CreateBitmapSourceFromHBitmap(Resource.default_vipimage.GetHbitmap(), IntPtr.Zero,
+                IntPtr hBitmap = Resource.default_vipimage.GetHbitmap();
+                this.UI_vipimage.Source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                     System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                NativeMethods.DeleteObject(hBitmap);
             }
             else {
-                this.UI_vipimage.Source = Imaging.CreateBitmapSourceFromHBitmap(Resource.default_vipimage.GetHbitmap(), IntPtr.Zero,
+                IntPtr hBitmap = Resource.default_vipimage.GetHbitmap();
+                this.UI_vipimage.Source = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero,
                     System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                NativeMethods.DeleteObject(hBitmap);
             }
             this.UI_account.Text = "帐号：" + vipLogin_info.card_no;
             this.UI_name.Text = "姓名：" + vipLogin_info.name;
