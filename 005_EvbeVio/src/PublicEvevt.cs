@@ -230,11 +230,15 @@ namespace EvbeVio
             QRCodeEncoder qrCodeEncoder = new QRCodeEncoder();
             qrCodeEncoder.QRCodeVersion = 12;
             Bitmap bt = qrCodeEncoder.Encode(barcode, System.Text.Encoding.GetEncoding("GB2312"));
-            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                bt.GetHbitmap(),
+            IntPtr hBitmap = bt.GetHbitmap();
+            BitmapSource source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                hBitmap,
                 IntPtr.Zero,
                 System.Windows.Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
+            NativeMethods.DeleteObject(hBitmap);
+            bt.Dispose();
+            return source;
         }
 
         /// <summary>
