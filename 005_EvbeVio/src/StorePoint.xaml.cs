@@ -1336,6 +1336,11 @@ namespace EvbeVio
                                 {
                                     this.firstFinger = Fmd.DeserializeXml(GlovalVariable.superclass.AESDecrypt(str));
                                 }
+                                else
+                                {
+                                    num++;
+                                    continue;
+                                }
                             }
                             else
                             {
