@@ -1410,6 +1410,10 @@ namespace EvbeVio
                                 {
                                     firstFinger = DPUruNet.Fmd.DeserializeXml(GlovalVariable.superclass.AESDecrypt(encryptedTemplate));
                                 }
+                                else
+                                {
+                                    continue;
+                                }
                                 
                             }
                             else
