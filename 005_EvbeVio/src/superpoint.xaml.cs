@@ -1423,6 +1423,10 @@ namespace EvbeVio
                                 {
                                     firstFinger = Fmd.DeserializeXml(GlovalVariable.superclass.AESDecrypt(Temp));
                                 }
+                                else
+                                {
+                                    continue;
+                                }
                             }
                             else
                             {
