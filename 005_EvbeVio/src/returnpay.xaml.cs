@@ -723,8 +723,8 @@ namespace EvbeVio
                 {
                     // The same code is sent as both trade_no and out_trade_no, with PayMoney as
                     // the refund amount.
-                    request.BizContent = "{" + "\"trade_no\":\"" + barcode.Text + "\"," +
-                    "\"out_trade_no\":\"" + barcode.Text + "\"," +
+                    request.BizContent = "{" + "\"trade_no\":" + JsonConvert.ToString(barcode.Text) + "," +
+                    "\"out_trade_no\":" + JsonConvert.ToString(barcode.Text) + "," +
                     "\"refund_amount\":\"" + PayMoney + "\"" + "}";
                 }));
                 if (GlovalVariable.superclass.SearchNetworkConnections(1))
