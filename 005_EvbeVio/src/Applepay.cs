@@ -216,7 +216,7 @@ namespace EvbeVio
             // In WPF's Key enum, values 34–43 are D0–D9 and 74–83 are NumPad0–NumPad9. These keys,
             // Return and the first decimal point from either keyboard get through, and every other
             // key is marked handled.
-            if ((int)e.Key < 34 || (int)e.Key > 43)
+            if ((int)e.Key < 34 || (int)e.Key > 43 || (Keyboard.Modifiers & ModifierKeys.Shift) != 0)
             {
                 if ((int)e.Key < 74 || (int)e.Key > 83)
                 {
