@@ -189,7 +189,7 @@ namespace EvbeVio
         {
             // Only digit keys, Enter, and a decimal point while the text has none are let through;
             // every other key is marked handled.
-            bool isDigit = (e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9);
+            bool isDigit = (e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9);
             bool isFirstPoint = (e.Key == Key.Decimal || e.Key == Key.OemPeriod) && ModifyMoney.Text.IndexOf(".") == -1;
             if (!isDigit && e.Key != Key.Enter && !isFirstPoint)
             {
