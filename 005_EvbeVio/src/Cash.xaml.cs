@@ -177,7 +177,7 @@ namespace EvbeVio
         private void ModifyMoney_KeyDown(object sender, KeyEventArgs e)
         {
             //屏蔽字母键，屏蔽非数字键，屏蔽千分位
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Return)
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Return)
             {
                 //不做操作，可输入的
             }
