@@ -282,7 +282,7 @@ namespace EvbeVio
         {
             // Blocks every key except digits on both rows, Enter, and a point while the text has
             // none, so at most one point can be typed.
-            if((Key.NumPad0 <= e.Key && e.Key <= Key.NumPad9) || (Key.D0 <= e.Key && e.Key <= Key.D9))
+            if((Key.NumPad0 <= e.Key && e.Key <= Key.NumPad9) || (Key.D0 <= e.Key && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0))
             {
                 //数字不处理
             }
