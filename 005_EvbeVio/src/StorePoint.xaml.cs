@@ -485,7 +485,7 @@ namespace EvbeVio
         /// </summary>
         private void ModifyMoney_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Key < Key.D0 || e.Key > Key.D9)
+            if (e.Key < Key.D0 || e.Key > Key.D9 || (Keyboard.Modifiers & ModifierKeys.Shift) != 0)
             {
                 if (e.Key < Key.NumPad0 || e.Key > Key.NumPad9)
                 {
