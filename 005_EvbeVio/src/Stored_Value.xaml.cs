@@ -231,7 +231,7 @@ namespace EvbeVio
         {
             // Blocks every key except top-row digits, numpad digits and Enter. A decimal or period
             // key is allowed only while the text has no "." yet, so only one point can be entered.
-            if ((e.Key < System.Windows.Input.Key.D0 || e.Key > System.Windows.Input.Key.D9) && (e.Key < System.Windows.Input.Key.NumPad0 || e.Key > System.Windows.Input.Key.NumPad9) && e.Key != System.Windows.Input.Key.Return && (e.Key != System.Windows.Input.Key.Decimal || this.ModifyMoney.Text.IndexOf(".") != -1) && (e.Key != System.Windows.Input.Key.OemPeriod || this.ModifyMoney.Text.IndexOf(".") != -1))
+            if ((e.Key < System.Windows.Input.Key.D0 || e.Key > System.Windows.Input.Key.D9 || (System.Windows.Input.Keyboard.Modifiers & System.Windows.Input.ModifierKeys.Shift) != 0) && (e.Key < System.Windows.Input.Key.NumPad0 || e.Key > System.Windows.Input.Key.NumPad9) && e.Key != System.Windows.Input.Key.Return && (e.Key != System.Windows.Input.Key.Decimal || this.ModifyMoney.Text.IndexOf(".") != -1) && (e.Key != System.Windows.Input.Key.OemPeriod || this.ModifyMoney.Text.IndexOf(".") != -1))
             {
                 e.Handled = true;
             }
