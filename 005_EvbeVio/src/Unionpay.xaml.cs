@@ -261,7 +261,7 @@ namespace EvbeVio
             // Allows only digits from either keyboard, Return, and a decimal point (main or
             // numpad) while the text has none yet. All other keys are marked handled so they don't
             // reach the box.
-            if (!(e.Key >= Key.D0 && e.Key <= Key.D9) && !(e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) && e.Key != Key.Return)
+            if (!(e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) && !(e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) && e.Key != Key.Return)
             {
                 if (!(e.Key == Key.Decimal && ModifyMoney.Text.IndexOf(".") == -1) && !(e.Key == Key.OemPeriod && ModifyMoney.Text.IndexOf(".") == -1))
                 {
