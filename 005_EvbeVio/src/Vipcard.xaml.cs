@@ -426,7 +426,7 @@ namespace EvbeVio
         {
             // Digits, numpad digits and Enter pass. Numpad Decimal and OemPeriod pass only while
             // no "." is present yet. Every other key is marked handled here.
-            if (e.Key >= Key.D0 && e.Key <= Key.D9)
+            if (e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0)
             {
 
             }
