@@ -269,7 +269,7 @@ namespace EvbeVio
         {
             // Allows digits from either key row and Return. A decimal point is allowed only while
             // the text has none. Every other key is marked handled and never reaches the box.
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Return || (e.Key == Key.Decimal && ModifyMoney.Text.IndexOf(".") == -1) || (e.Key == Key.OemPeriod && ModifyMoney.Text.IndexOf(".") == -1))
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Return || (e.Key == Key.Decimal && ModifyMoney.Text.IndexOf(".") == -1) || (e.Key == Key.OemPeriod && ModifyMoney.Text.IndexOf(".") == -1))
             {
 
             }
