@@ -191,7 +191,7 @@ namespace EvbeVio
             // Digits, keypad digits and Return always pass, while the decimal and period keys pass
             // only while the text has no point yet; every other key is marked handled so the box
             // ignores it.
-            if (e.Key >= Key.D0 && e.Key <= Key.D9 || e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9 || e.Key == Key.Return || (e.Key == Key.D6 || e.Key == Key.Decimal) && ModifyMoney.Text.IndexOf(".") == -1 || e.Key == Key.OemPeriod && ModifyMoney.Text.IndexOf(".") == -1)
+            if (e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0 || e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9 || e.Key == Key.Return || e.Key == Key.Decimal && ModifyMoney.Text.IndexOf(".") == -1 || e.Key == Key.OemPeriod && ModifyMoney.Text.IndexOf(".") == -1)
             {
             }
             else
