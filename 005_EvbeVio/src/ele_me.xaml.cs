@@ -160,7 +160,7 @@ namespace EvbeVio
         {
             // Lets through digits from the main row and the number pad, Return, and a decimal
             // point only while the text has none; every other key is marked handled and swallowed.
-            if ((e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) && e.Key != Key.Return
+            if ((e.Key < Key.D0 || e.Key > Key.D9 || (Keyboard.Modifiers & ModifierKeys.Shift) != 0) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) && e.Key != Key.Return
                && (e.Key != Key.Decimal || ModifyMoney.Text.IndexOf(".")!=-1) && (e.Key != Key.OemPeriod || ModifyMoney.Text.IndexOf(".")!=-1))
             {
                 e.Handled = true;
