@@ -399,7 +399,7 @@ namespace EvbeVio
             // Marks every other key as handled, so the TextBox never receives it. A decimal point
             // is accepted only while the text has none, whether from the main keyboard or the
             // keypad.
-            if (!((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Enter || (e.Key == Key.Decimal && (ModifyMoney.Text.IndexOf(".") == -1)) || (e.Key == Key.OemPeriod && ModifyMoney.Text.IndexOf(".") == -1)))
+            if (!((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Enter || (e.Key == Key.Decimal && (ModifyMoney.Text.IndexOf(".") == -1)) || (e.Key == Key.OemPeriod && ModifyMoney.Text.IndexOf(".") == -1)))
                 e.Handled = true;
         }
 
