@@ -485,7 +485,7 @@ namespace EvbeVio
             // Digits from the main row and the number pad pass, and so does Return. Every other
             // key is marked handled so it never reaches the box, so a decimal point or sign cannot
             // be typed.
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
             {
                 //不做任何操作
             }
