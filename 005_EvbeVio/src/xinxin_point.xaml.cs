@@ -151,7 +151,7 @@ namespace EvbeVio
         private void ModifyMoney_KeyDown(object sender, KeyEventArgs e)
         {
             //限制输入为数字
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Return)
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) || e.Key == Key.Return)
             {
 
             }
