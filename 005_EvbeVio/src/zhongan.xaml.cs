@@ -310,7 +310,7 @@ namespace EvbeVio
 
         private void ModifyMoney_KeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.Key < Key.D0 || e.Key > Key.D9) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) && e.Key != Key.Return && (e.Key != Key.Decimal || ModifyMoney.Text.IndexOf(".") != -1) && (e.Key != Key.OemPeriod || ModifyMoney.Text.IndexOf(".") != -1))
+            if ((e.Key < Key.D0 || e.Key > Key.D9 || (Keyboard.Modifiers & ModifierKeys.Shift) != 0) && (e.Key < Key.NumPad0 || e.Key > Key.NumPad9) && e.Key != Key.Return && (e.Key != Key.Decimal || ModifyMoney.Text.IndexOf(".") != -1) && (e.Key != Key.OemPeriod || ModifyMoney.Text.IndexOf(".") != -1))
             {
                 e.Handled = true;
             }
