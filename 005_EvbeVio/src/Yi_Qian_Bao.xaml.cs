@@ -188,10 +188,10 @@ namespace EvbeVio
                         if (response1.ResponseCode == "00")
                         {
                             this.sendmainHandler(108, typeName, order_sn, PayMoney);
-                            // Aborts any earlier recording thread so that only one UpdateInfo runs
-                            // per page.
-                            if (MainPay_Thread != null) MainPay_Thread.Abort();
-                            MainPay_Thread = new Thread(new ThreadStart(UpdateInfo));
+                            // Waits for any earlier recording thread so that only one UpdateInfo
+                            // runs at a time per page.
+                            Thread previousPay_Thread = MainPay_Thread;
+                            MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); });
                             // As a background thread it does not keep the process alive after the
                             // window closes.
                             MainPay_Thread.IsBackground = true;
@@ -419,8 +419,7 @@ namespace EvbeVio
                 GlovalVariable.superclass.POSTInterfaceTop(RouteOperator.GetServerRouteByid(GlovalVariable.vip_card.Substring(0,4)).url, JsonConvert.SerializeObject(this.transaction), 3, 2, GlovalVariable.vip_card);
             }
             // The API and company posts run on their own threads. Both change t_key on the same
-            // transaction object and serialize it, and only the company post sets trade_type back
-            // to "0".
+            // transaction object and serialize it, and both set trade_type back to "0".
             if (Api_Thread != null) Api_Thread.Abort();
             Api_Thread = new Thread(new ThreadStart(UpdateInfo_Api));
             Api_Thread.IsBackground = true;
@@ -444,6 +443,7 @@ namespace EvbeVio
         }
         private void UpdateInfo_Api()
         {
+            this.transaction.trade_type = "0";
             this.transaction.t_key = "5_" + new SuperClass.superClass().AESDecrypt(SuperClass.staticVariable.T_Key[5]);
             GlovalVariable.superclass.POSTInterfaceTop(SuperClass.staticVariable.API_Website, JsonConvert.SerializeObject(this.transaction), 5, 0, "0");
         }
@@ -466,7 +466,7 @@ namespace EvbeVio
             request.TransType = "00";
             // Converts yuan to fen, left-padded to twelve digits. For example, "￥12.50" gives 12.5
             // × 100 = 1250, which becomes "000000001250".
-            request.TransAmount = ((float)(Convert.ToSingle(ModifyMoney.Text.Substring(1))*100)).ToString().PadLeft(12,'0'); //12
+            request.TransAmount = (Convert.ToDecimal(ModifyMoney.Text.Substring(1))*100).ToString("0").PadLeft(12,'0'); //12
             request.OriginAmount = "000000000000"; //12
             // BusinessDay and OriginDate are both set to today's local date.
             request.BusinessDay = System.DateTime.Now.ToString("yyyyMMdd"); //8
