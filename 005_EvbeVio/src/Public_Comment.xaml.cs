@@ -25,7 +25,7 @@ namespace EvbeVio
     {
         /// <summary>
         /// Each field keeps the last worker of its kind, so a new run can abort the previous one
-        /// before starting another.
+        /// (or, for MainPay_Thread, wait for it) before starting another.
         /// </summary>
         private Thread MainPay_Thread, Company_Thread, Api_Thread;
         private string typeName = "public_comment";
@@ -95,12 +95,9 @@ namespace EvbeVio
                         money = PayMoney,
                     });
                     sendmainHandler(108, typeName, order_sn, PayMoney);
-                    // Aborts any earlier upload worker so only the newest one runs.
-                    if (MainPay_Thread != null)
-                    {
-                        MainPay_Thread.Abort();
-                    }
-                    MainPay_Thread = new Thread(UpdateInfo);
+                    // Waits for any earlier upload worker so only one runs at a time.
+                    Thread previousPay_Thread = MainPay_Thread;
+                    MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); });
                     MainPay_Thread.IsBackground = true;
                     MainPay_Thread.Start();
                 }
@@ -199,6 +196,7 @@ namespace EvbeVio
             //如果有会员号
             if (GlovalVariable.vip_card != null)
             {
+                Api_Thread.Join();
                 // The member post runs on this thread; its route comes from the first four
                 // characters of vip_card, so a shorter card value makes Substring throw.
                 transaction.trade_type = "1";
