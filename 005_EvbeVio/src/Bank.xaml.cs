@@ -27,7 +27,7 @@ namespace EvbeVio
         /// <summary>
         /// Background workers for the local save and store upload, the company upload and the API
         /// upload. Each is aborted and replaced if a new run starts while an earlier one is still
-        /// referenced.
+        /// referenced, except MainPay_Thread, whose successor waits for it to finish.
         /// </summary>
         Thread MainPay_Thread;
         Thread Company_Thread;
@@ -127,11 +127,8 @@ namespace EvbeVio
                     GlovalVariable.BuyPay.transaction_list.Add(buymoney);
                     sendmainHandler(108, typeName, order_sn, this.PayMoney);
                     #region 更新本地数据库
-                    if (this.MainPay_Thread != null)
-                    {
-                        this.MainPay_Thread.Abort();
-                    }
-                    this.MainPay_Thread = new Thread(new ThreadStart(UpdateInfo));
+                    Thread previousPay_Thread = this.MainPay_Thread;
+                    this.MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); });
                     MainPay_Thread.IsBackground = true;
                     MainPay_Thread.Start();
                     #endregion
@@ -320,6 +317,7 @@ namespace EvbeVio
             // card's first four characters, with trade_type set to "1".
             if (GlovalVariable.vip_card != null)
             {
+                this.Api_Thread.Join();
                 this.transaction.trade_type = "1";
                 this.transaction.t_key = "3_"+new SuperClass.superClass().AESDecrypt(staticVariable.T_Key[3]);
                 GlovalVariable.superclass.POSTInterfaceTop(SuperClass.Route.RouteOperator.GetServerRouteByid(GlovalVariable.vip_card.Substring(0, 4)).url, JsonConvert.SerializeObject(transaction), 3, 2, GlovalVariable.vip_card);
