@@ -108,13 +108,10 @@ namespace EvbeVio
                     GlovalVariable.BuyPay.transaction_list.Add(m);
                     // The order number goes in the barcode slot and PayMoney in the money slot.
                     sendmainHandler(108, typeName, order_sn, PayMoney);
-                    if (MainPay_Thread != null)
-                    {
-                        MainPay_Thread.Abort();
-                    }
+                    Thread previousPay_Thread = MainPay_Thread;
                     // Server posts run on a background thread so the page stays responsive, and
-                    // the page does not wait for them.
-                    MainPay_Thread = new Thread(new ThreadStart(UpdateInfo));
+                    // the page does not wait for them; that thread first waits for an earlier one.
+                    MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); });
                     MainPay_Thread.IsBackground = true;
                     MainPay_Thread.Start();
                 }
@@ -270,7 +267,7 @@ namespace EvbeVio
                 Api_Thread.Abort();
             }
             // The API thread serializes the same transaction object that the member branch below
-            // also changes.
+            // also changes, so that branch first waits for it.
             Api_Thread = new Thread(new ThreadStart(UpdateInfo_Api));
             Api_Thread.IsBackground = true;
             Api_Thread.Start();
@@ -279,6 +276,7 @@ namespace EvbeVio
             // have at least four characters.
             if (GlovalVariable.vip_card != null)
             {
+                Api_Thread.Join();
                 transaction.trade_type = "1";
                 transaction.t_key = "3_" + new SuperClass.superClass().AESDecrypt(SuperClass.staticVariable.T_Key[3]);
                 GlovalVariable.superclass.POSTInterfaceTop(RouteOperator.GetServerRouteByid(GlovalVariable.vip_card.Substring(0,4)).url, JsonConvert.SerializeObject(transaction), 3, 2, GlovalVariable.vip_card);
