@@ -155,13 +155,10 @@ namespace EvbeVio
                         // Code 108 passes the order number and charged amount to the host after
                         // the local list is updated.
                         this.sendmainHandler(108, this.typeName, this.order_sn, this.PayMoney, decimal.Zero, "", "");
-                        if (this.MainPay_Thread != null)
-                        {
-                            this.MainPay_Thread.Abort();
-                        }
+                        Thread previousPay_Thread = this.MainPay_Thread;
                         // Uploads run on a background thread so the UI stays responsive; a
-                        // previous upload thread from this page is aborted first.
-                        this.MainPay_Thread = new Thread(new ThreadStart(this.UpdateInfo));
+                        // previous upload thread from this page is waited for first.
+                        this.MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); this.UpdateInfo(); });
                         this.MainPay_Thread.IsBackground = true;
                         this.MainPay_Thread.Start();
                     }
@@ -326,7 +323,7 @@ namespace EvbeVio
             {
                 this.Api_Thread.Abort();
             }
-            // The API post runs on its own thread while this thread goes on to the member post.
+            // The API post runs on its own thread; the member post below waits for it first.
             this.Api_Thread = new Thread(new ThreadStart(this.UpdateInfo_Api));
             this.Api_Thread.IsBackground = true;
             this.Api_Thread.Start();
@@ -335,6 +332,7 @@ namespace EvbeVio
             // post is sent with trade_type "1".
             if (GlovalVariable.vip_card != null)
             {
+                this.Api_Thread.Join();
                 this.transaction.trade_type = "1";
                 this.transaction.t_key = "3_" + new superClass().AESDecrypt(SuperClass.staticVariable.T_Key[3]);
                 GlovalVariable.superclass.POSTInterfaceTop(
