@@ -35,7 +35,8 @@ namespace EvbeVio
         private extern static Int32 Abmcs(String request, ref UnionPosResponse_xgd pNetInfo);
 
         /// <summary>
-        /// Each worker thread is kept in a field so that a later start can abort the one before it.
+        /// Each worker thread is kept in a field so that a later start can abort the one before it
+        /// (MainPay_Thread's successor waits for it instead).
         /// </summary>
         private Thread MainPay_Thread;
         private Thread Company_Thread;
@@ -137,12 +138,9 @@ namespace EvbeVio
                     if (response1.ResponseCode == "00")
                     {
                         sendmainHandler(108, typeName, order_sn, PayMoney);
-                        // An earlier UpdateInfo thread is aborted before a new one is started.
-                        if (MainPay_Thread != null)
-                        {
-                            MainPay_Thread.Abort();
-                        }
-                        MainPay_Thread = new Thread(new ThreadStart(UpdateInfo));
+                        // A new UpdateInfo thread first waits for an earlier one to finish.
+                        Thread previousPay_Thread = MainPay_Thread;
+                        MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); });
                         // As a background thread it does not keep the process alive when the
                         // application exits.
                         MainPay_Thread.IsBackground = true;
@@ -377,6 +375,7 @@ namespace EvbeVio
             // characters pick the server route, and trade_type becomes "1" for this send.
             if (GlovalVariable.vip_card !=null)
             {
+                Api_Thread.Join();
                 transaction.trade_type = "1";
                 transaction.t_key = "3_"+new superClass().AESDecrypt(staticVariable.T_Key[3]);
                 GlovalVariable.superclass.POSTInterfaceTop(RouteOperator.GetServerRouteByid(GlovalVariable.vip_card.Substring(0,4)).url, JsonConvert.SerializeObject(transaction), 3, 2, GlovalVariable.vip_card);
