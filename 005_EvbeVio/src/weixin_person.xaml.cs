@@ -124,13 +124,10 @@ namespace EvbeVio
                     // before the upload starts.
                     GlovalVariable.BuyPay.transaction_list.Add(BuyList);
                     sendmainHandler(108, typeName, order_sn, PayMoney);
-                    // An upload thread from an earlier press that is still running is aborted
-                    // before a new one starts.
-                    if (MainPay_Thread != null && MainPay_Thread.IsAlive)
-                    {
-                        MainPay_Thread.Abort();
-                    }
-                    MainPay_Thread = new Thread(UpdateInfo);
+                    // A new upload thread first waits for one from an earlier press that is still
+                    // running.
+                    Thread previousPay_Thread = MainPay_Thread;
+                    MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); });
                     MainPay_Thread.IsBackground = true;
                     MainPay_Thread.Start();
                 }
@@ -341,12 +338,13 @@ namespace EvbeVio
                 Api_Thread.Abort();
             }
             // The API upload runs on its own thread, which reads the same transaction object this
-            // method keeps changing below.
+            // method keeps changing below, so the member branch waits for it first.
             Api_Thread = new Thread(UpdateInfo_Api);
             Api_Thread.IsBackground = true;
             Api_Thread.Start();
             if (GlovalVariable.vip_card != null)
             {
+                Api_Thread.Join();
                 transaction.trade_type = "1";
                 transaction.t_key = "3_" + new superClass().AESDecrypt(staticVariable.T_Key[3]);
                 // Runs synchronously on this thread; the server route is chosen by the first four
