@@ -99,13 +99,10 @@ namespace EvbeVio
                         BuyList.money = PayMoney;
                         GlovalVariable.BuyPay.transaction_list.Add(BuyList);
                         sendmainHandler(108, typeName, order_sn, PayMoney);
-                        // An upload thread from an earlier press that is still running is aborted
-                        // before a new one starts.
-                        if (MainPay_Thread != null && MainPay_Thread.IsAlive)
-                        {
-                            MainPay_Thread.Abort();
-                        }
-                        MainPay_Thread = new Thread(UpdateInfo);
+                        // A new upload thread first waits for one from an earlier press that is
+                        // still running.
+                        Thread previousPay_Thread = MainPay_Thread;
+                        MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); });
                         MainPay_Thread.IsBackground = true;
                         MainPay_Thread.Start();
                     }
@@ -251,12 +248,14 @@ namespace EvbeVio
             {
                 Api_Thread.Abort();
             }
-            // The API upload runs on its own thread, which reads this same transaction object.
+            // The API upload runs on its own thread, which reads this same transaction object, so
+            // the member branch waits for it first.
             Api_Thread = new Thread(UpdateInfo_Api);
             Api_Thread.IsBackground = true;
             Api_Thread.Start();
             if (GlovalVariable.vip_card != null)
             {
+                Api_Thread.Join();
                 transaction.trade_type = "1";
                 transaction.t_key = "3_" + new superClass().AESDecrypt(staticVariable.T_Key[3]);
                 // Synchronous send to the member-card server; the route comes from the first four
