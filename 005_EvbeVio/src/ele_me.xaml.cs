@@ -97,13 +97,10 @@ namespace EvbeVio
                     comfrim_model.money = PayMoney;
                     GlovalVariable.BuyPay.transaction_list.Add(comfrim_model);
                     sendmainHandler(108, typeName, order_sn, PayMoney);
-                    // Aborts an earlier report that is still running before starting a new one, so
-                    // at most one UpdateInfo thread per page runs.
-                    if (MainPay_Thread != null)
-                    {
-                        MainPay_Thread.Abort();
-                    }
-                    MainPay_Thread = new Thread(UpdateInfo);
+                    // Waits for an earlier report that is still running before starting a new one,
+                    // so at most one UpdateInfo thread per page runs at a time.
+                    Thread previousPay_Thread = MainPay_Thread;
+                    MainPay_Thread = new Thread(() => { if (previousPay_Thread != null) previousPay_Thread.Join(); UpdateInfo(); });
                     MainPay_Thread.IsBackground = true;
                     MainPay_Thread.Start();
                 }
@@ -254,10 +251,12 @@ namespace EvbeVio
             Api_Thread.IsBackground = true;
             Api_Thread.Start();
 
-            // The member post runs synchronously when a card is set; its server is looked up from
-            // the card's first four characters, and trade_type becomes "1" on the shared object.
+            // The member post runs synchronously when a card is set, after the API thread has
+            // finished; its server is looked up from the card's first four characters, and
+            // trade_type becomes "1" on the shared object.
             if (GlovalVariable.vip_card != null)
             {
+                Api_Thread.Join();
                 transaction.trade_type = "1";
                 transaction.t_key = "3_" + new superClass().AESDecrypt(SuperClass.staticVariable.T_Key[3]);
                 GlovalVariable.superclass.POSTInterfaceTop(SuperClass.Route.RouteOperator.GetServerRouteByid(GlovalVariable.vip_card.Substring(0, 4)).url, JsonConvert.SerializeObject(transaction), 3, 2, GlovalVariable.vip_card);
