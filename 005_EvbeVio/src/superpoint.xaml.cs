@@ -1555,8 +1555,8 @@ namespace EvbeVio
                         }));
                         // Uploads run only when SearchNetworkConnections(1) is true. The store
                         // post is made on this thread. The customer post runs on its own thread,
-                        // and so does the company post when license.company is set and not "0". No
-                        // API upload is started on this path.
+                        // and so does the company post, once the customer post has finished, when
+                        // license.company is set and not "0". No API upload is started on this path.
                         if (GlovalVariable.superclass.SearchNetworkConnections(1) == true)
                         {
                             //--------------------------
@@ -1572,6 +1572,7 @@ namespace EvbeVio
                             Customer_Thread = new Thread(UpdateInfo_Customer);
                             Customer_Thread.IsBackground = true;
                             Customer_Thread.Start();
+                            Customer_Thread.Join();
                             if (staticVariable.license.company != null && staticVariable.license.company != "" && staticVariable.license.company != "0")
                             {
                                 if (Company_Thread != null)
@@ -1785,7 +1786,7 @@ namespace EvbeVio
             // to the store server with POSTInterfaceTop. It then starts the customer and API
             // uploads, plus the company upload when license.company is set and not "0". Those
             // threads change transaction, and they start only after the store post has serialized
-            // it.
+            // it; the API and company uploads start once the customer upload has finished.
             transaction.pay_money = PayMoney;
             transaction.order_sn = order_sn;
             transaction.pay_point = Pay_Point;
@@ -1844,6 +1845,7 @@ namespace EvbeVio
             Customer_Thread = new Thread(UpdateInfo_Customer);
             Customer_Thread.IsBackground = true;
             Customer_Thread.Start();
+            Customer_Thread.Join();
             if (Api_Thread != null)
             {
                 Api_Thread.Abort();
