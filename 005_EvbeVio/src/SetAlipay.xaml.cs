@@ -551,6 +551,7 @@ namespace EvbeVio
                 client.UploadFileAsync(new Uri("https://store.example/user/up_load_cert?cashier=" + staticVariable.license.cashier), paths);
                 client.UploadFileCompleted += new UploadFileCompletedEventHandler((s,args)=> {
                     MyUploadFileCompleted(sender as Button, s, args);
+                    client.Dispose();
                 });
             }
             else
@@ -639,7 +640,7 @@ namespace EvbeVio
                 var result = feedBack.result;
                 // Reads pay_sets.personal_collect_img; a present, non-empty value becomes the
                 // stored payee code and is saved at once.
-                JToken personal_collect_img = result["pay_sets"]["personal_collect_img"];
+                JToken personal_collect_img = result.SelectToken("pay_sets.personal_collect_img");
                 if (personal_collect_img != null && !string.IsNullOrEmpty(personal_collect_img.ToString()))
                 {
                     setupSystem.setupsystem.alipay_code = personal_collect_img.ToString();
