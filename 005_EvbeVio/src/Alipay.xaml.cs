@@ -850,6 +850,7 @@ namespace EvbeVio
                             this.Dispatcher.Invoke(new Action(delegate
                             {
                                 UI_SuccessPay();
+                                sendmainHandler(106, typeName, order_sn, PayMoney);
                             }));
                             #endregion
                             #region"写上传消费信息"
@@ -861,6 +862,17 @@ namespace EvbeVio
 
                             Transaction_Thread.IsBackground = true;
                             Transaction_Thread.Start();
+                            #endregion
+                            #region"实时列表的添加"
+                            var BuyPay = new BuyMoneyList();
+                            BuyPay.out_trade_no = trade_no;
+                            BuyPay.transaction_id = callbackinfo.trade_no;
+                            BuyPay.typename = typeName;
+                            BuyPay.trade_type = true;
+                            BuyPay.pay_type = PayType;
+                            BuyPay.pay_time = DateTime.Now;
+                            BuyPay.money = PayMoney;
+                            GlovalVariable.BuyPay.transaction_list.Add(BuyPay);
                             #endregion
                             #region "打印小票"
                             if (!GlovalVariable.softvison)
@@ -884,6 +896,10 @@ namespace EvbeVio
                         {
                             this.Dispatcher.Invoke(new Action(delegate { BackHome(); sendmainHandler(104, monitorFeedback.message); }));
                         }
+                    }
+                    else
+                    {
+                        this.Dispatcher.Invoke(new Action(delegate { BackHome(); sendmainHandler(104, callbackinfo.msg); }));
                     }
                 }
             }
@@ -1297,6 +1313,7 @@ namespace EvbeVio
                                 this.Dispatcher.Invoke(new Action(delegate
                                 {
                                     UI_SuccessPay();
+                                    sendmainHandler(106, typeName, order_sn, PayMoney);
                                 }));
                                 #endregion
                                 #region"写上传消费信息"
@@ -1308,6 +1325,17 @@ namespace EvbeVio
 
                                 Transaction_Thread.IsBackground = true;
                                 Transaction_Thread.Start();
+                                #endregion
+                                #region"实时列表的添加"
+                                var BuyPay = new BuyMoneyList();
+                                BuyPay.out_trade_no = order_sn;
+                                BuyPay.transaction_id = callbackinfo.trade_no;
+                                BuyPay.typename = typeName;
+                                BuyPay.trade_type = true;
+                                BuyPay.pay_type = PayType;
+                                BuyPay.pay_time = DateTime.Now;
+                                BuyPay.money = PayMoney;
+                                GlovalVariable.BuyPay.transaction_list.Add(BuyPay);
                                 #endregion
                                 #region "打印小票"
                                 if (!GlovalVariable.softvison)
