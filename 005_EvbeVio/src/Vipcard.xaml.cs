@@ -940,8 +940,8 @@ namespace EvbeVio
         /// <summary>
         /// Worker for mode 1. It charges the scanned code once. A reply with code "40000" and
         /// exactly that message text counts as paid at once. A callbackinfo.code of 10003 instead
-        /// switches to MonitorPayStatus. A transport failure resets the page with BackHome and
-        /// sends 104.
+        /// switches to MonitorPayStatus. A transport failure or any other reply code resets the
+        /// page with BackHome and sends 104.
         /// </summary>
         private void BarpayEvent()
         {
@@ -952,7 +952,7 @@ namespace EvbeVio
                 callbackinfo.type = GetPrintType();
                 callbackinfo.order_sn = order_sn;
                 // Both the code and the exact Chinese message text must match. Any change to the
-                // server's wording sends the reply to the 10003 branch.
+                // server's wording sends the reply to the 10003 test below.
                 if (fb.result["code"].ToString() == "40000" && fb.result["message"].ToString() == "会员卡条码支付返回")
                 {
                     this.Dispatcher.Invoke(new Action(delegate
@@ -999,18 +999,31 @@ namespace EvbeVio
                 {
                     if (callbackinfo.code == 10003)
                     {
+                        // MonitorPayStatus renews trade_no, so the paid one is kept first.
+                        string paid_trade_no = trade_no;
                         FeedBack<JObject> fb_monitor = MonitorPayStatus(fb.result["transaction_id"].ToString());
                         if (fb_monitor.status)
                         {
-                            // This branch updates the UI and prints; it doesn't start
-                            // Updaterecord or add a BuyPay entry.
+                            // This branch updates the UI, sends 106, adds a BuyPay entry and
+                            // prints; it doesn't start Updaterecord.
                             callbackinfo = JsonConvert.DeserializeObject<CallbackInfo>(fb_monitor.result["vipcard_response"].ToString());
                             callbackinfo.type = GetPrintType();
                             callbackinfo.order_sn = order_sn;
                             this.Dispatcher.Invoke(new Action(delegate
                             {
                                 UI_SuccessPay();
+                                this.sendmainHandler(106, typeName, order_sn, PayMoney);
                             }));
+
+                            BuyMoneyList bml = new BuyMoneyList();
+                            bml.out_trade_no = paid_trade_no;
+                            bml.transaction_id = callbackinfo.trade_no;
+                            bml.typename = typeName;
+                            bml.trade_type = true;
+                            bml.pay_type = PayType;
+                            bml.pay_time = DateTime.Now;
+                            bml.money = PayMoney;
+                            GlovalVariable.BuyPay.transaction_list.Add(bml);
                             if (GlovalVariable.softvison == false)
                             {
                                 FeedBack<JObject> fbPrinterinfo = PublicEvevt.CheckPrinter();
@@ -1035,6 +1048,14 @@ namespace EvbeVio
                                 this.sendmainHandler(104, fb_monitor.message, "");
                             }));
                         }
+                    }
+                    else
+                    {
+                        this.Dispatcher.Invoke(new Action(delegate
+                        {
+                            BackHome();
+                            this.sendmainHandler(104, callbackinfo.msg, "");
+                        }));
                     }
                 }
             }
