@@ -48,5 +48,21 @@ namespace EvbeVio.Tests
             Assert.True(logged.status);
             Assert.Equal("5", logged.result.Rows[0]["process"].ToString());
         }
+
+        [Fact]
+        public void SavedErrorOfAnyProcessIsSentAgain()
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("zh-CN");
+            superClass sc = Connected();
+            staticVariable.POSTKey = "not-licensed";
+            staticVariable.DecryptKey = "not-licensed";
+            staticVariable.T_Key = new string[17];
+            string marker = Guid.NewGuid().ToString("N");
+            sc.InsertMySQL("INSERT INTO `cashier_net_error` (`datatime`,`process`,`ip`,`content`,`services`) VALUES (NOW(),4,'store.example','{\"action\":\"transactions/add_transaction_records\",\"m\":\"" + marker + "\"}',0)");
+            sc.UploadError();
+            FeedBack<DataTable> again = sc.SelectMySQL("SELECT `process` FROM `cashier_net_error` WHERE `content` LIKE '%" + marker + "%'");
+            Assert.True(again.status);
+            Assert.Equal("13", again.result.Rows[0]["process"].ToString());
+        }
     }
 }

@@ -15,6 +15,8 @@ namespace EvbeVio.Tests
             Sub_Code unknown = ErrorCode.errorMessage("NO_SUCH_CODE");
             Assert.Equal("NO_SUCH_CODE", unknown.Sub_code);
             Assert.Equal("NO_SUCH_CODE", unknown.Sub_msg);
+            Assert.Equal("订单信息中包含违禁词", ErrorCode.errorMessage("ACQ.EXIST_FORBIDDEN_WORD").Sub_msg);
+            Assert.Equal("请使用UTF-8编码格式 ", ErrorCode.errorMessage("NOT_UTF8").Solution);
         }
 
         [Fact]
