@@ -485,7 +485,7 @@ namespace EvbeVio
         /// </summary>
         private void ModifyMoney_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
         {
-            if (e.Key < Key.D0 || e.Key > Key.D9)
+            if (e.Key < Key.D0 || e.Key > Key.D9 || (Keyboard.Modifiers & ModifierKeys.Shift) != 0)
             {
                 if (e.Key < Key.NumPad0 || e.Key > Key.NumPad9)
                 {
@@ -1335,6 +1335,11 @@ namespace EvbeVio
                                 if (GlovalVariable.superclass.UpdateMySQL("update `cashier_users` set `fingerprint_template`='" + StorePoint.EscapeSql(str) + "' where `id`='" + StorePoint.EscapeSql(feedBack.result.Rows[num]["id"].ToString()) + "'").status)
                                 {
                                     this.firstFinger = Fmd.DeserializeXml(GlovalVariable.superclass.AESDecrypt(str));
+                                }
+                                else
+                                {
+                                    num++;
+                                    continue;
                                 }
                             }
                             else

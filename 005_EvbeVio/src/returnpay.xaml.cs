@@ -435,7 +435,7 @@ namespace EvbeVio
         /// </summary>
         private void ModifyMoney_KeyDown(object sender, KeyEventArgs e)
         {
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <=
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <=
             Key.NumPad9) || e.Key == Key.Return
             || e.Key == Key.Decimal && ModifyMoney.Text.IndexOf(".") == -1 || e.Key ==
             Key.OemPeriod && ModifyMoney.Text.IndexOf(".") == -1)
@@ -506,7 +506,7 @@ namespace EvbeVio
         {
             this.Dispatcher.Invoke(new Action(delegate
             {
-                if (barcode.Text == null && barcode.Text == "")
+                if (barcode.Text == null || barcode.Text == "")
                 {
                     sendmainHandler(104, "weixin://wxpay/bizpayurl?pr=Example1");
                 }
@@ -558,7 +558,13 @@ namespace EvbeVio
             this.Dispatcher.Invoke(new Action(delegate
             {
                 // Re-reads the box at confirm time, after the cap has been applied.
-                returnpayinfo.refund_fee = Convert.ToDecimal(ModifyMoney.Text.Substring(1));
+                decimal refundFee;
+                if (ModifyMoney.Text.Length <= 1 || !decimal.TryParse(ModifyMoney.Text.Substring(1), out refundFee))
+                {
+                    sendmainHandler(104, "请输入退款金额");
+                    return;
+                }
+                returnpayinfo.refund_fee = refundFee;
                 if (returnpayinfo.out_trade_no == null || returnpayinfo.out_trade_no == "")
                 {
                     FeedBack<JObject> fb = UpdateTransaction();
@@ -717,8 +723,8 @@ namespace EvbeVio
                 {
                     // The same code is sent as both trade_no and out_trade_no, with PayMoney as
                     // the refund amount.
-                    request.BizContent = "{" + "\"trade_no\":\"" + barcode.Text + "\"," +
-                    "\"out_trade_no\":\"" + barcode.Text + "\"," +
+                    request.BizContent = "{" + "\"trade_no\":" + JsonConvert.ToString(barcode.Text) + "," +
+                    "\"out_trade_no\":" + JsonConvert.ToString(barcode.Text) + "," +
                     "\"refund_amount\":\"" + PayMoney + "\"" + "}";
                 }));
                 if (GlovalVariable.superclass.SearchNetworkConnections(1))
@@ -777,7 +783,13 @@ namespace EvbeVio
         {
             this.Dispatcher.Invoke(new Action(delegate
             {
-                returnpayinfo.refund_fee = Convert.ToDecimal(ModifyMoney.Text.Substring(1));
+                decimal refundFee;
+                if (ModifyMoney.Text.Length <= 1 || !decimal.TryParse(ModifyMoney.Text.Substring(1), out refundFee))
+                {
+                    sendmainHandler(104, "请输入退款金额");
+                    return;
+                }
+                returnpayinfo.refund_fee = refundFee;
                 // Amounts are passed as decimal strings in yuan and turned into fen inside
                 // Wxrefund.
                 FeedBack<JObject> fb = Wxrefund(returnpayinfo.transaction_id, returnpayinfo.out_trade_no, returnpayinfo.total_fee.ToString(), returnpayinfo.refund_fee.ToString());
@@ -869,7 +881,7 @@ namespace EvbeVio
         {
             this.Dispatcher.Invoke(new Action(delegate
             {
-                if (barcode.Text == null && barcode.Text == "")
+                if (barcode.Text == null || barcode.Text == "")
                 {
                     sendmainHandler(104, "weixin://wxpay/bizpayurl?pr=Example1");
                 }

@@ -485,7 +485,7 @@ namespace EvbeVio
             // Digits from the main row and the number pad pass, and so does Return. Every other
             // key is marked handled so it never reaches the box, so a decimal point or sign cannot
             // be typed.
-            if ((e.Key >= Key.D0 && e.Key <= Key.D9) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
+            if ((e.Key >= Key.D0 && e.Key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9))
             {
                 //不做任何操作
             }
@@ -1423,6 +1423,10 @@ namespace EvbeVio
                                 {
                                     firstFinger = Fmd.DeserializeXml(GlovalVariable.superclass.AESDecrypt(Temp));
                                 }
+                                else
+                                {
+                                    continue;
+                                }
                             }
                             else
                             {
@@ -1551,8 +1555,8 @@ namespace EvbeVio
                         }));
                         // Uploads run only when SearchNetworkConnections(1) is true. The store
                         // post is made on this thread. The customer post runs on its own thread,
-                        // and so does the company post when license.company is set and not "0". No
-                        // API upload is started on this path.
+                        // and so does the company post, once the customer post has finished, when
+                        // license.company is set and not "0". No API upload is started on this path.
                         if (GlovalVariable.superclass.SearchNetworkConnections(1) == true)
                         {
                             //--------------------------
@@ -1568,6 +1572,7 @@ namespace EvbeVio
                             Customer_Thread = new Thread(UpdateInfo_Customer);
                             Customer_Thread.IsBackground = true;
                             Customer_Thread.Start();
+                            Customer_Thread.Join();
                             if (staticVariable.license.company != null && staticVariable.license.company != "" && staticVariable.license.company != "0")
                             {
                                 if (Company_Thread != null)
@@ -1781,7 +1786,7 @@ namespace EvbeVio
             // to the store server with POSTInterfaceTop. It then starts the customer and API
             // uploads, plus the company upload when license.company is set and not "0". Those
             // threads change transaction, and they start only after the store post has serialized
-            // it.
+            // it; the API and company uploads start once the customer upload has finished.
             transaction.pay_money = PayMoney;
             transaction.order_sn = order_sn;
             transaction.pay_point = Pay_Point;
@@ -1840,6 +1845,7 @@ namespace EvbeVio
             Customer_Thread = new Thread(UpdateInfo_Customer);
             Customer_Thread.IsBackground = true;
             Customer_Thread.Start();
+            Customer_Thread.Join();
             if (Api_Thread != null)
             {
                 Api_Thread.Abort();
