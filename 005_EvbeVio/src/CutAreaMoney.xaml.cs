@@ -8,7 +8,6 @@
  */
 using System;
 using System.Drawing;
-using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -46,8 +45,6 @@ namespace EvbeVio
         System.Windows.Point point;
         bool mouseok = false;
 
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
         private void can_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // A visible confirm panel means a captured area awaits a decision, so new drags are
@@ -95,7 +92,7 @@ namespace EvbeVio
                 }
                 finally
                 {
-                    DeleteObject(hBitmap);
+                    NativeMethods.DeleteObject(hBitmap);
                 }
                 SetCut_Panel.Visibility = Visibility.Visible;
             }
