@@ -175,7 +175,7 @@ namespace EvbeVio
         /// </summary>
         public bool upload_transaction(string order_sn, decimal pay_money, int pay_point, string pay_type, string pay_style, string pay_status, string company, string filale, string store, string cashier, string store_name, string store_country, string store_province, string store_city, string store_area, string store_address, string store_tel, string store_gps_x, string store_gps_y, string store_ip, string sales_user, string store_manager_user, string sales_guide_user, string sales_name, string sales_url, string store_manager_name, string sales_guide_name, string member_id, string member_name, string member_mobile, string member_url, string transaction_id, string device_info, string appid, string mch_id, string trade_type, string fee_type, string bank_type, string time_end, string coupon_total_money, string coupon_count, string coupon_id, string coupon_fee_money, string customer_flag, string company_flag, string store_flag, string collect_flag, string ladbrand_flag, string file_flag, string services_type = "store")
         {
-            bool flag = false;
+            bool shopAccepted = false;
             transaction2 transaction = new transaction2();
             transaction.order_sn = order_sn;
             transaction.pay_money = pay_money;
@@ -232,11 +232,11 @@ namespace EvbeVio
             // for example, index 1 gives "1_" plus the decrypted T_Key[1]. The same index is
             // passed to POSTInterface, so the key entry and the call must use the same number.
             transaction.t_key = index + "_" + this.superclass.AESDecrypt(SuperClass.staticVariable.T_Key[index]);
-            // A status of 1 sets flag. Any other status leaves the method returning false, but the
+            // A status of 1 sets shopAccepted. Any other status leaves the method returning false, but the
             // later posts are still made.
             if (Convert.ToInt32(this.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), index, 0, "0").result["status"]) == 1)
             {
-                flag = true;
+                shopAccepted = true;
             }
             // On this path the home-server and collection posts run whatever the shop post
             // returned. The early return skips the trade_type reset at the end.
@@ -261,7 +261,7 @@ namespace EvbeVio
                 transaction.t_key = index + "_" + this.superclass.AESDecrypt(SuperClass.staticVariable.T_Key[index]);
                 // Goes to Collect_Website with key index 4. Its status is also discarded.
                 Convert.ToInt32(this.superclass.POSTInterface(SuperClass.staticVariable.Collect_Website, JsonConvert.SerializeObject(transaction), index, 1, "10011").result["status"]);
-                return flag;
+                return shopAccepted;
             }
             // Needs a member_id of five or more characters; a four-character id such as "1234" is
             // skipped. Comparing null with "" does not throw in C#, so the check order is
@@ -301,7 +301,7 @@ namespace EvbeVio
             // starts trade_type at its own literal "0", so this affects only code that reads
             // transaction.trade_type.
             EvbeVio.transaction.trade_type = "0";
-            return flag;
+            return shopAccepted;
         }
     }
 }
