@@ -112,21 +112,21 @@ namespace RecognizeNumber
             var img = Pix.LoadFromFile(pic);
             //当然还有其它语言包，拷贝到创建的目录就可以，注意：路径不存在时会抛出异常
             var engine = new TesseractEngine(@"E:/tessdata", "eng", EngineMode.Default);
-            string numberStr = null;
+            string charWhitelist = null;
             // Type 0 allows digits only and type 1 allows ASCII letters and digits; any other type
-            // leaves numberStr null.
+            // leaves charWhitelist null.
             if (type == 0)
             {
-                numberStr = "0123456789";
+                charWhitelist = "0123456789";
             }
             else if (type == 1)
             {
-                numberStr = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
+                charWhitelist = "0123456789abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ";
             }
 
             // The whitelist limits which characters Tesseract may output, so digit mode cannot
             // return letters.
-            engine.SetVariable("tessedit_char_whitelist", numberStr);
+            engine.SetVariable("tessedit_char_whitelist", charWhitelist);
             var page = engine.Process(img);
             var text = page.GetText();
             page.Dispose();
