@@ -30,13 +30,13 @@ namespace SuperSetup
         void KillExecute(string name)
         {
             //EvbeVio.exe
-            Process[] processs = System.Diagnostics.Process.GetProcessesByName(name);
-            if (processs != null && processs.Length != 0)
+            Process[] processes = System.Diagnostics.Process.GetProcessesByName(name);
+            if (processes != null && processes.Length != 0)
             {
                 // Answering No leaves EvbeVio running and setup continues.
                 if (System.Windows.MessageBox.Show("检测超级支付正在运行中，是否关闭?", "请关闭超级支付", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
-                    foreach (Process item in processs)
+                    foreach (Process item in processes)
                     {
                         item.Kill();
                     }
