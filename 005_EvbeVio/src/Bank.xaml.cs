@@ -305,7 +305,7 @@ namespace EvbeVio
             this.transaction.t_key = PublicEvevt.GetTKey();
             // The store upload runs synchronously on this thread, after action and t_key have been
             // set.
-            FeedBack<JObject> callbakinfo = GlovalVariable.superclass.POSTInterfaceTop(staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), GlovalVariable.process);
+            FeedBack<JObject> storeFeedback = GlovalVariable.superclass.POSTInterfaceTop(staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), GlovalVariable.process);
             if (this.Api_Thread != null)
             {
                 this.Api_Thread.Abort();
@@ -334,7 +334,7 @@ namespace EvbeVio
                 Company_Thread.IsBackground = true;
                 Company_Thread.Start();
             }
-            return callbakinfo;
+            return storeFeedback;
         }
         private void UpdateInfo_Company()
         {
