@@ -45,28 +45,28 @@ namespace EvbeVio
             string json = Resource.district_txt;
 
             district_num = city_num = province_num = 0;
-            JObject jsonO = (JObject)JsonConvert.DeserializeObject(json);
+            JObject regions = (JObject)JsonConvert.DeserializeObject(json);
             // The loop runs as many times as the JSON's size field says, not by counting the
             // entries of list.
-            for (int i = 0; i < Convert.ToInt32(jsonO["size"].ToString()); i++)
+            for (int i = 0; i < Convert.ToInt32(regions["size"].ToString()); i++)
             {
                 // region_type is compared as text; entries with any other value are skipped.
                 // Province entries keep no parent_id.
-                if (jsonO["list"][i]["region_type"].ToString() == "3")
+                if (regions["list"][i]["region_type"].ToString() == "3")
                 {
-                    GetDistrict.district_list.Add(new District_List() { region_id = Convert.ToInt32(jsonO["list"][i]["region_id"].ToString()), region_name = jsonO["list"][i]["region_name"].ToString(), parent_id = Convert.ToInt32(jsonO["list"][i]["parent_id"].ToString()) });
+                    GetDistrict.district_list.Add(new District_List() { region_id = Convert.ToInt32(regions["list"][i]["region_id"].ToString()), region_name = regions["list"][i]["region_name"].ToString(), parent_id = Convert.ToInt32(regions["list"][i]["parent_id"].ToString()) });
                     GetDistrict.district_num++;
                 }
                 else
-                    if (jsonO["list"][i]["region_type"].ToString() == "2")
+                    if (regions["list"][i]["region_type"].ToString() == "2")
                 {
-                    GetDistrict.city_list.Add(new City_List() { region_id = Convert.ToInt32(jsonO["list"][i]["region_id"].ToString()), region_name = jsonO["list"][i]["region_name"].ToString(), parent_id = Convert.ToInt32(jsonO["list"][i]["parent_id"].ToString()) });
+                    GetDistrict.city_list.Add(new City_List() { region_id = Convert.ToInt32(regions["list"][i]["region_id"].ToString()), region_name = regions["list"][i]["region_name"].ToString(), parent_id = Convert.ToInt32(regions["list"][i]["parent_id"].ToString()) });
                     GetDistrict.city_num++;
                 }
                 else
-                    if (jsonO["list"][i]["region_type"].ToString() == "1")
+                    if (regions["list"][i]["region_type"].ToString() == "1")
                     {
-                        GetDistrict.province_list.Add(new Province_List() { region_id = Convert.ToInt32(jsonO["list"][i]["region_id"].ToString()), region_name = jsonO["list"][i]["region_name"].ToString() });
+                        GetDistrict.province_list.Add(new Province_List() { region_id = Convert.ToInt32(regions["list"][i]["region_id"].ToString()), region_name = regions["list"][i]["region_name"].ToString() });
                         GetDistrict.province_num++;
                     }
             }
