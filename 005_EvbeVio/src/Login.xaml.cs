@@ -40,7 +40,7 @@ namespace EvbeVio
         DispatcherTimer errorMessage = new DispatcherTimer();//消息提示timer
         /// <summary>
         /// Ticks once a second while the SMS resend countdown runs; phonecode_Tick decrements
-        /// miaotime and restores the send button when it runs out.
+        /// countdownSeconds and restores the send button when it runs out.
         /// </summary>
         DispatcherTimer phonecode = new DispatcherTimer();//发送验证码timer
         /// <summary>
@@ -62,7 +62,7 @@ namespace EvbeVio
         /// when this is null and registevent resets it at the end, so repeated clicks do not send a
         /// second registration.
         /// </summary>
-        Thread thradreg = null;//注册线程
+        Thread registerThread = null;//注册线程
         /// <summary>
         /// Canvas.Left where the next horizontal slide starts, read from the grid's current
         /// position before animating.
@@ -74,14 +74,14 @@ namespace EvbeVio
         /// </summary>
         double LeftPoint;
         /// <summary>
-        /// Same guard as thradreg, for the SMS-code thread; GetCode sets it back to null when it
+        /// Same guard as registerThread, for the SMS-code thread; GetCode sets it back to null when it
         /// finishes.
         /// </summary>
         Thread PhoneCode = null;//验证码线程
         /// <summary>
         /// Seconds left in the resend countdown, restarted at 60 whenever a code is sent.
         /// </summary>
-        int miaotime = 60;
+        int countdownSeconds = 60;
 
 
         public Login()
@@ -517,7 +517,7 @@ namespace EvbeVio
                         MessageInfo("短信发送成功", 1);
                         miao.Visibility = System.Windows.Visibility.Visible;
                         regist_1.Visibility = System.Windows.Visibility.Hidden;
-                        miaotime = 60;//倒数60秒随手机验证码发送状态变化
+                        countdownSeconds = 60;//倒数60秒随手机验证码发送状态变化
                         phonecode.Start();
 
                     }));
@@ -587,11 +587,11 @@ namespace EvbeVio
             // Shows the value before decrementing: from 60, the label reads 60 down to 0 over 61
             // ticks; on the tick showing 0 the count drops to -1, resets to 60 and the send button
             // returns.
-            miao.Text = miaotime + " 秒后重获";
-            miaotime = miaotime - 1;
-            if (miaotime < 0)
+            miao.Text = countdownSeconds + " 秒后重获";
+            countdownSeconds = countdownSeconds - 1;
+            if (countdownSeconds < 0)
             {
-                miaotime = 60;
+                countdownSeconds = 60;
                 miao.Visibility = System.Windows.Visibility.Hidden;
                 regist_1.Visibility = System.Windows.Visibility.Visible;
                 phonecode.Stop();
@@ -624,7 +624,7 @@ namespace EvbeVio
         /// <returns></returns>
         private bool Register()
         {
-            // Runs on thradreg. All fields are copied inside a single Invoke so the whole form is
+            // Runs on registerThread. All fields are copied inside a single Invoke so the whole form is
             // read in one UI pass.
             Dictionary<string, string> param = new Dictionary<string, string>();
 
@@ -884,7 +884,7 @@ namespace EvbeVio
                     break;
                 case 7:
                     // The button is disabled only during validation and re-enabled right after the
-                    // thread starts; repeated submits are blocked by the thradreg check instead.
+                    // thread starts; repeated submits are blocked by the registerThread check instead.
                     regist_7.IsEnabled = false;
                     if (string.IsNullOrEmpty(comboBox_province.Text) || string.IsNullOrEmpty(comboBox_city.Text) || string.IsNullOrEmpty(comboBox_district.Text) || string.IsNullOrEmpty(reg_addr.Text))
                     {
@@ -894,11 +894,11 @@ namespace EvbeVio
                     }
                    
                         loding.Visibility = System.Windows.Visibility.Visible;
-                        if (thradreg == null)
+                        if (registerThread == null)
                         {
-                            thradreg = new Thread(new ThreadStart(registevent));
-                            thradreg.IsBackground = true;
-                            thradreg.Start();
+                            registerThread = new Thread(new ThreadStart(registevent));
+                            registerThread.IsBackground = true;
+                            registerThread.Start();
                         }
                         regist_7.IsEnabled = true;
                      
@@ -968,7 +968,7 @@ namespace EvbeVio
                 }));
             }
             // Reset after either outcome, so a failed registration can be submitted again.
-            thradreg = null;
+            registerThread = null;
 
         }
         #endregion
