@@ -84,7 +84,7 @@ namespace SuperClass.SetupSystem
 
         private static string Decrypt(string filePath)//解密读文件
         {
-            string path_de="0";
+            string content="0";
             FileStream filer = null;
             try{
                 filer = new FileStream(filePath, FileMode.Open, FileAccess.Read);
@@ -92,17 +92,17 @@ namespace SuperClass.SetupSystem
                 CryptoStream filere = new CryptoStream(filer, ct, CryptoStreamMode.Read);
                 byte[] filed = new byte[5000];
                 int len = filere.Read(filed, 0, filed.Length); 
-                path_de = Encoding.UTF8.GetString(filed, 0, len); 
+                content = Encoding.UTF8.GetString(filed, 0, len); 
                 filer.Close();
             }catch{
-                path_de = "0";
+                content = "0";
             }finally{
                 if (filer != null)
                 {
                     filer.Close();
                 }
             }
-            return path_de;
+            return content;
         }
         private static bool Encrypt(string Input, string filePath)
     {
@@ -113,9 +113,9 @@ namespace SuperClass.SetupSystem
             stream = new FileStream(filePath, FileMode.Create, FileAccess.Write);
             byte[] bytes = Encoding.UTF8.GetBytes(Input);
             ICryptoTransform transform = new DESCryptoServiceProvider().CreateEncryptor(new byte[]{ 1, 2, 3, 4, 5, 6, 7, 8 }, new byte[]{ 1, 2, 3, 4, 5, 6, 7, 8 });
-            CryptoStream stream2 = new CryptoStream(stream, transform, CryptoStreamMode.Write);
-            stream2.Write(bytes, 0, bytes.Length);
-            stream2.Close();
+            CryptoStream cryptoStream = new CryptoStream(stream, transform, CryptoStreamMode.Write);
+            cryptoStream.Write(bytes, 0, bytes.Length);
+            cryptoStream.Close();
             stream.Close();
         }
         catch
