@@ -5,7 +5,7 @@ namespace EvbeVio
 {
     internal static class NativeMethods
     {
-        /// <summary>Frees the GDI bitmap handle from Bitmap.GetHbitmap (member.xaml.cs, PublicEvevt.SetBarCode, SetReCharge).</summary>
+        /// <summary>Frees the GDI bitmap handle from Bitmap.GetHbitmap (member.xaml.cs, PayCodePanel, PublicEvevt.SetBarCode, SetReCharge).</summary>
         [DllImport("gdi32.dll")]
         [return: MarshalAs(UnmanagedType.Bool)]
         internal static extern bool DeleteObject(IntPtr hObject);

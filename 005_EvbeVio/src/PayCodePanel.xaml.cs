@@ -81,13 +81,10 @@ namespace EvbeVio
                 }
                 finally
                 {
-                    DeleteObject(hBitmap);
+                    NativeMethods.DeleteObject(hBitmap);
                 }
             }
         }
-
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
 
         public void OpenForm(string typename, string barcode, decimal money)
         {
