@@ -510,18 +510,18 @@ namespace EvbeVio
         /// </summary>
         private bool TextBoxInfo()
         {
-            bool bln = false;
+            bool complete = false;
             if (string.IsNullOrWhiteSpace(storeinfo.appid) || string.IsNullOrWhiteSpace(storeinfo.mchid) || string.IsNullOrWhiteSpace(storeinfo.key) || string.IsNullOrWhiteSpace(storeinfo.appsecret) ||
                 string.IsNullOrWhiteSpace(storeinfo.path1) || string.IsNullOrWhiteSpace(storeinfo.path2) || string.IsNullOrWhiteSpace(storeinfo.path3)
                 || string.IsNullOrWhiteSpace(storeinfo.path4))
             {
-                bln = false;
+                complete = false;
             }
             else
             {
-                bln = true;
+                complete = true;
             }
-            return bln;
+            return complete;
         }
 
         /// <summary>
@@ -531,7 +531,7 @@ namespace EvbeVio
         /// </summary>
         private bool SaveInfo()
         {
-            bool flag = false;
+            bool saved = false;
             // Only the first three upload buttons are checked here; the fourth is covered because
             // setbt_7, the only label that reaches case 7, becomes visible only after all four are
             // hidden.
@@ -557,14 +557,14 @@ namespace EvbeVio
                     business.IsEnabled = true;
                     business.IsChecked = true;
                     person.IsChecked = false;
-                    flag = true;
+                    saved = true;
                 }
                 else
                 {
-                    flag = false;
+                    saved = false;
                 }
             }
-            return flag;
+            return saved;
         }
 
         /// <summary>
