@@ -105,7 +105,7 @@ namespace EvbeVio
             else
             {
                 business.IsEnabled = true;
-                business.IsChecked = (bool)setupSystem.setupsystem.alipay_type;
+                business.IsChecked = setupSystem.setupsystem.alipay_type;
             }
             if (setupSystem.setupsystem.alipay_code == ""
                 || setupSystem.setupsystem.alipay_code == null)
@@ -116,7 +116,7 @@ namespace EvbeVio
             else
             {
                 person.IsEnabled = true;
-                person.IsChecked = (bool)setupSystem.setupsystem.alipay_person_type;
+                person.IsChecked = setupSystem.setupsystem.alipay_person_type;
             }
         }
 
