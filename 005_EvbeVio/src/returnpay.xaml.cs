@@ -617,8 +617,7 @@ namespace EvbeVio
             }
             returnpayinfo.action = "transactions/get_transaction_records";
             returnpayinfo.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> fb = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(returnpayinfo), GlovalVariable.process, 0, "0");
-            return fb;
+            return GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(returnpayinfo), GlovalVariable.process, 0, "0");
         }
 
         /// <summary>
@@ -636,8 +635,7 @@ namespace EvbeVio
                 returnpayinfo.action = "weixin/refund_services";
             }
             returnpayinfo.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> fb = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(returnpayinfo), GlovalVariable.process, 0, "0");
-            return fb;
+            return GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(returnpayinfo), GlovalVariable.process, 0, "0");
         }
 
         /// <summary>
@@ -700,8 +698,7 @@ namespace EvbeVio
             transaction.out_trade_no = trade_no;
             transaction.action = "order/add_store_transaction_records_services";
             transaction.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> fb = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), GlovalVariable.process, 0, "0");
-            return fb;
+            return GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), GlovalVariable.process, 0, "0");
         }
 
         /// <summary>
@@ -1030,8 +1027,7 @@ namespace EvbeVio
             transaction.out_trade_no = callbackinfo.out_trade_no;
             transaction.action = "order/add_store_transaction_records_services";
             transaction.t_key = PublicEvevt.GetTKey();
-            FeedBack<JObject> fb = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), GlovalVariable.process, 0, "0");
-            return fb;
+            return GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, JsonConvert.SerializeObject(transaction), GlovalVariable.process, 0, "0");
         }
       
         /// <summary>
