@@ -25,7 +25,7 @@ namespace EvbeVio
 
         private DateTime DateStart = new System.DateTime(1970, 1, 1, 8, 0, 0);
 
-        private Thread myThread_free;
+        private Thread uploadThread;
 
         //按支付类型代码(Refund_Button.logos / PublicEvevt.GetPay_Type)取退款分支
         private string[] pay_type = new string[25] { null, "alipay", "weixin", "zhongan", "yiqianbao", "superpoint", "bank", "cash", null, null, null, "coupon", null, "point", "vipcard", null, null, null, null, null, null, null, null, null, null };
@@ -352,9 +352,9 @@ namespace EvbeVio
                             if (sclass.SearchNetworkConnections(1))
                             {
                                 //发送充值流水Thread
-                                myThread_free = new Thread(new ThreadStart(CashNetwork));
-                                myThread_free.IsBackground = true;
-                                myThread_free.Start();
+                                uploadThread = new Thread(new ThreadStart(CashNetwork));
+                                uploadThread.IsBackground = true;
+                                uploadThread.Start();
                             }
                         }
                         #endregion
