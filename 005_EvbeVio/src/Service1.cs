@@ -277,7 +277,6 @@ namespace EvbeVio
                         transaction.member_mobile = BuyVipInfo.VIP_Mobile;
                         transaction.member_url = "";
                         transaction.transaction_id = staticVariable.trade_no;
-                        string sales_guide_name = transaction.sales_guide_name;
                         UploadOrderInfo mOrderInfoHandler = new UploadOrderInfo();
                         mOrderInfoHandler.upload_transaction(transaction.order_sn, transaction.pay_money, transaction.pay_point, "14", transaction.pay_style,
                             transaction.pay_status, transaction.company, transaction.filale, transaction.store, transaction.cashier, transaction.store_name, transaction.store_country, transaction.store_province,
@@ -330,7 +329,6 @@ namespace EvbeVio
                         transaction.member_mobile = BuyVipInfo.VIP_Mobile;
                         transaction.member_url = "";
                         transaction.transaction_id = staticVariable.trade_no;
-                        string sales_guide_name = transaction.sales_guide_name;
                         #region 数据库
                         if (sclass.InsertMySQL("INSERT INTO `cashier_transaction_records`(`order_sn`,`pay_money`,`pay_point`,`pay_type`,`pay_style`,`pay_status`," +
                     "`company`,`filale`,`store`,`cashier`,`store_name`,`store_country`,`store_province`,`store_city`,`store_area`,`store_address`,`store_tel`,`store_gps_x`,`store_gps_y`,`store_ip`," +
