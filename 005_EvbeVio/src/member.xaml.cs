@@ -185,16 +185,16 @@ namespace EvbeVio
                 {
                     int yzm_num = 5;
                     char[] det = mobile_phone.Text.ToArray();
-                    int bb = 11;
+                    int digitsLeft = 11;
                     foreach (char c in det)
                     {
                         if (!Regex.IsMatch(c.ToString(), @"[0-9]"))
                         {
                             break;
                         }
-                        bb--;
+                        digitsLeft--;
                     }
-                    if (bb == 0)
+                    if (digitsLeft == 0)
                     {
                         FeedBack<JObject> feedback = GlovalVariable.superclass.POSTInterface(
                             staticVariable.API_Website,
@@ -266,16 +266,16 @@ namespace EvbeVio
                 registvip.is_mobile = 0;
                 int yzm_num = 6;
                 char[] det = this.mobile_no.Text.ToArray();//用户输入的数字大于４位就放弃检索
-                int bb = 4;
+                int digitsLeft = 4;
                 foreach (char c in det)
                 {
                     if (!Regex.IsMatch(c.ToString(), @"[0-9]"))
                     {
                         break;
                     }
-                    bb--;
+                    digitsLeft--;
                 }
-                if (bb == 0)
+                if (digitsLeft == 0)
                 {
                     FeedBack<JObject> feedback = GlovalVariable.superclass.POSTInterface(
                         staticVariable.API_Website,
@@ -912,16 +912,16 @@ namespace EvbeVio
                 if (GlovalVariable.superclass.SearchNetworkConnections(1))
                 {
                     char[] det = amp_24.Text.ToArray();
-                    int bb = 0;
+                    int nonDigit = 0;
                     foreach (char c in det)
                     {
                         if (!Regex.IsMatch(c.ToString(), @"[0-9]"))
                         {
-                            bb = 1;
+                            nonDigit = 1;
                             break;
                         }
                     }
-                    if (bb == 0)
+                    if (nonDigit == 0)
                     {
                         FeedBack<JObject> feedback = GlovalVariable.superclass.POSTInterface(
                             staticVariable.API_Website,
