@@ -88,20 +88,20 @@ namespace EvbeVio
             {
                 if (!card_pointORmoney)
                 {
-                    string str = commit_addmoney.Content.ToString();
-                    double moneyreal = Math.Round(double.Parse(str) * 100);
+                    string moneyText = commit_addmoney.Content.ToString();
+                    double moneyreal = Math.Round(double.Parse(moneyText) * 100);
                     uint money = (uint)moneyreal;
                     if (moneyreal < 0)
                     {
                         charge(0 - money);
                         new Thread(() =>
                         {
-                            UpdateTransaction(str.TrimStart(new char[] { '-' }), "0","0");
+                            UpdateTransaction(moneyText.TrimStart(new char[] { '-' }), "0","0");
                         })
                         { IsBackground = true }.Start();
                         new Thread(() =>
                         {
-                            UpdateTransaction(str.TrimStart(new char[] { '-' }), "0","1");
+                            UpdateTransaction(moneyText.TrimStart(new char[] { '-' }), "0","1");
                         })
                         { IsBackground = true }.Start();
                     }
@@ -110,32 +110,32 @@ namespace EvbeVio
                         Recharge(money);
                         new Thread(() =>
                         {
-                            UpdateTransaction(str, "0", "0");
+                            UpdateTransaction(moneyText, "0", "0");
                         })
                         { IsBackground = true }.Start();
                         new Thread(() =>
                         {
-                            UpdateTransaction(str, "0", "1");
+                            UpdateTransaction(moneyText, "0", "1");
                         })
                         { IsBackground = true }.Start();
                     }
                 }
                 else
                 {
-                    string strTemp = commit_addmoney.Content.ToString();
-                    int pointreal = int.Parse(strTemp, System.Globalization.NumberStyles.Integer | System.Globalization.NumberStyles.AllowThousands);
+                    string pointText = commit_addmoney.Content.ToString();
+                    int pointreal = int.Parse(pointText, System.Globalization.NumberStyles.Integer | System.Globalization.NumberStyles.AllowThousands);
                     uint pointvalue = (uint)pointreal;
                     if (pointreal < 0)
                     {
                         point(0 - pointvalue);
                         new Thread(() =>
                         {
-                            UpdateTransaction("0", strTemp.TrimStart(new char[] { '-' }), "0");
+                            UpdateTransaction("0", pointText.TrimStart(new char[] { '-' }), "0");
                         })
                         { IsBackground = true }.Start();
                         new Thread(() =>
                         {
-                            UpdateTransaction("0", strTemp.TrimStart(new char[] { '-' }),"1");
+                            UpdateTransaction("0", pointText.TrimStart(new char[] { '-' }),"1");
                         })
                         { IsBackground = true }.Start();
                     }
@@ -144,12 +144,12 @@ namespace EvbeVio
                         Repoint(pointvalue);
                         new Thread(() =>
                         {
-                            UpdateTransaction("0", strTemp, "0");
+                            UpdateTransaction("0", pointText, "0");
                         })
                         { IsBackground = true }.Start();
                         new Thread(() =>
                         {
-                            UpdateTransaction("0", strTemp, "1");
+                            UpdateTransaction("0", pointText, "1");
                         })
                         { IsBackground = true }.Start();
                     }
