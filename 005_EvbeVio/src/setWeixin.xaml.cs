@@ -10,7 +10,6 @@
  * setupSystem.setupsystem and are persisted with SetSystem.
  */
 using SuperClass;
-using SuperClass.Cashier;
 using SuperClass.SetupSystem;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -215,7 +214,7 @@ namespace EvbeVio
                     {
                         setupSystem.setupsystem.use_weixin = false;
                     }
-                    setupSystem.setupsystem.SetSystem(SystemParameter.use_all);
+                    setupSystem.SetSystem(1);
                     System.Windows.MessageBox.Show("保存成功");
                     evbevio.setstoredate.BackPage();
                     return;
@@ -311,7 +310,7 @@ namespace EvbeVio
                     setupSystem.setupsystem.weixin_code = this.qr;
                     setupSystem.setupsystem.weixin_person_type = true;
                     setupSystem.setupsystem.weixin_type = false;
-                    setupSystem.setupsystem.SetSystem(SystemParameter.use_all);
+                    setupSystem.SetSystem(1);
                     person.IsEnabled = true;
                     person.IsChecked = true;
                     business.IsChecked = false;
@@ -553,7 +552,7 @@ namespace EvbeVio
                     setupSystem.setupsystem.weixin_certpath = AppDomain.CurrentDomain.BaseDirectory + "\\Weixin";
                     setupSystem.setupsystem.weixin_type = true;
                     setupSystem.setupsystem.weixin_person_type = false;
-                    setupSystem.setupsystem.SetSystem(SystemParameter.use_all);
+                    setupSystem.SetSystem(1);
                     business.IsEnabled = true;
                     business.IsChecked = true;
                     person.IsChecked = false;
@@ -822,7 +821,7 @@ namespace EvbeVio
                 if (token != null && !string.IsNullOrEmpty(token.ToString()))
                 {
                     setupSystem.setupsystem.weixin_code = token.ToString();
-                    setupSystem.setupsystem.SetSystem(SystemParameter.use_all);
+                    setupSystem.SetSystem(1);
                 }
             }
         }
