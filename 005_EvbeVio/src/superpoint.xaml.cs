@@ -10,7 +10,6 @@
 using AopSdk;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ServiceReference1;
 using SuperClass;
 using SuperClass.Route;
 using SuperClass.SetupSystem;
