@@ -841,10 +841,10 @@ namespace EvbeVio
                 return fb;
             }
             Log.Info("Refund", "Refund process complete, result : " + result.ToXml());
-            string str = result.ToJson();
+            string responseJson = result.ToJson();
             // The SDK reply is wrapped under the key weixin_response; Json.NET accepts the
             // single-quoted key.
-            fb.result = JObject.Parse("{'weixin_response':" + str + "}");
+            fb.result = JObject.Parse("{'weixin_response':" + responseJson + "}");
             if (result.GetValue("return_code").ToString() == "SUCCESS")
             {
                 // Success needs return_code and result_code to be SUCCESS and return_msg to be OK.
@@ -925,8 +925,8 @@ namespace EvbeVio
             WxPayData result = WxPayApi.WxPayApi.OrderQuery(data, 6);//提交订单查询给API，接收返回数据
             Log.Info("OrderQuery", "OrderQuery process complete, result : " + result.ToXml());
             FeedBack<JObject> fb = new FeedBack<JObject>();
-            string str = result.ToJson();
-            fb.result = JObject.Parse("{'weixin_response':" + str + "}");
+            string responseJson = result.ToJson();
+            fb.result = JObject.Parse("{'weixin_response':" + responseJson + "}");
             if (result.GetValue("return_code").ToString() == "SUCCESS" && result.GetValue("result_code").ToString() == "SUCCESS")
             {
                 if (result.GetValue("trade_state").ToString() == "SUCCESS")
