@@ -27,7 +27,7 @@ namespace EvbeVio
     internal class StratOrderNetwork
     {
         private SuperClass.superClass Superclass = new SuperClass.superClass();
-        private Thread myThread_40;
+        private Thread creditThread;
         private JObject postJSON;
         public JObject threadJSON;
 
@@ -35,20 +35,20 @@ namespace EvbeVio
         {
             if (index == 40)
             {
-                if (this.myThread_40 != null)
+                if (this.creditThread != null)
                 {
                     // Join blocks the calling thread until the earlier post has returned.
-                    this.myThread_40.Join();
+                    this.creditThread.Join();
                 }
                 this.postJSON = this.threadJSON;
-                this.myThread_40 = new Thread(new ThreadStart(this.thread_40));
+                this.creditThread = new Thread(new ThreadStart(this.PostCreditChange));
                 // As a background thread it does not keep the process alive at exit.
-                this.myThread_40.IsBackground = true;
-                this.myThread_40.Start();
+                this.creditThread.IsBackground = true;
+                this.creditThread.Start();
             }
         }
 
-        private void thread_40()
+        private void PostCreditChange()
         {
             // JObject is a reference type, so the action and t_key written below also appear in
             // the object the caller assigned to threadJSON.
@@ -58,7 +58,7 @@ namespace EvbeVio
             threadJSON["t_key"] = index + "_" + this.Superclass.AESDecrypt(SuperClass.staticVariable.T_Key[index]);
             // Posts with key index 1 to Store_Website; the returned status is not used.
             Convert.ToInt32(this.Superclass.POSTInterface(SuperClass.staticVariable.Store_Website, Newtonsoft.Json.JsonConvert.SerializeObject(threadJSON), index, 0, "0").result["status"]);
-            this.myThread_40.Abort();
+            this.creditThread.Abort();
         }
     }
 }
