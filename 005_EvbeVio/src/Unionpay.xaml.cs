@@ -101,9 +101,8 @@ namespace EvbeVio
             response1 = new UnionPosResponse_xgd();
 
             //开始交易
-            int Result = Abmcs(request.OperationNo + request.TransAmount + request.Cashier + request.TransactionNo + request.ReferenceNo + request.CasherNo, ref response1);//调用库中方法
             // The caller ignores this value and checks response1.ResponseCode instead.
-            return Result;
+            return Abmcs(request.OperationNo + request.TransAmount + request.Cashier + request.TransactionNo + request.ReferenceNo + request.CasherNo, ref response1);//调用库中方法
         } 
         #endregion
         #region 构造函数
