@@ -78,7 +78,7 @@ namespace EvbeVio
         /// Filled by Abmcs through the ref argument; the click handler reads its ResponseCode after
         /// Union_pay returns.
         /// </summary>
-        private UnionPosResponse_xgd response1;//声明结构变量response,与动态链接库中变量类型相符
+        private UnionPosResponse_xgd response;//声明结构变量response,与动态链接库中变量类型相符
         /// <summary>
         ///二代银联POS支付方法
         /// </summary>
@@ -98,11 +98,11 @@ namespace EvbeVio
             // Last field, so it has no trailing "|". A cashier value longer than 12 characters is
             // passed through unchanged.
             request.CasherNo = staticVariable.cashier.PadRight(12,'0');//收银员序号12位，以‘0’补位
-            response1 = new UnionPosResponse_xgd();
+            response = new UnionPosResponse_xgd();
 
             //开始交易
-            // The caller ignores this value and checks response1.ResponseCode instead.
-            return Abmcs(request.OperationNo + request.TransAmount + request.Cashier + request.TransactionNo + request.ReferenceNo + request.CasherNo, ref response1);//调用库中方法
+            // The caller ignores this value and checks response.ResponseCode instead.
+            return Abmcs(request.OperationNo + request.TransAmount + request.Cashier + request.TransactionNo + request.ReferenceNo + request.CasherNo, ref response);//调用库中方法
         } 
         #endregion
         #region 构造函数
@@ -173,7 +173,7 @@ namespace EvbeVio
                     // returns.
                     Union_pay();//银联POS调用点
                     // Any other response code leaves the page as it is and shows no message.
-                    if (response1.ResponseCode == "00")
+                    if (response.ResponseCode == "00")
                     {
                         BuyMoneyList TransactionList = new BuyMoneyList();
                         TransactionList.out_trade_no = trade_no;

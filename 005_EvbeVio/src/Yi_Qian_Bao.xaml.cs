@@ -85,7 +85,7 @@ namespace EvbeVio
         /// MapService fills this through its ref argument. enterButton_MouseLeftButtonUp reads
         /// ResponseCode from it once the call returns.
         /// </summary>
-        private YiqianbaoResponse response1;
+        private YiqianbaoResponse response;
 
         /// <summary>
         /// 通知主界面的委托
@@ -185,7 +185,7 @@ namespace EvbeVio
                     // return or a code other than "00" sends no further message.
                     if (Yiqianbao_pay() == 0)
                     {
-                        if (response1.ResponseCode == "00")
+                        if (response.ResponseCode == "00")
                         {
                             this.sendmainHandler(108, typeName, order_sn, PayMoney);
                             // Waits for any earlier recording thread so that only one UpdateInfo
@@ -486,10 +486,10 @@ namespace EvbeVio
 
             // A new response struct is created for every call, so no earlier result can carry
             // over.
-            response1 = new YiqianbaoResponse();
+            response = new YiqianbaoResponse();
             // The fields are joined in a fixed order with no separators, so each field must have
             // exactly its width or every later field shifts.
-            return MapService(request.PlatNo + request.CashRegNo + request.CasherNo + request.StoreNo + request.CashTraceNo + request.CardType + request.TransType + request.TransAmount + request.OriginAmount + request.BusinessDay + request.OriginDate + request.OriginReference + request.OriginTraceNo + request.NeedPrint + request.Trk2 + request.Password + request.Reserved1 + request.Reserved2 + request.Reserved3 + request.Reserved4 + request.Reserved5 + request.lrc, ref response1);
+            return MapService(request.PlatNo + request.CashRegNo + request.CasherNo + request.StoreNo + request.CashTraceNo + request.CardType + request.TransType + request.TransAmount + request.OriginAmount + request.BusinessDay + request.OriginDate + request.OriginReference + request.OriginTraceNo + request.NeedPrint + request.Trk2 + request.Password + request.Reserved1 + request.Reserved2 + request.Reserved3 + request.Reserved4 + request.Reserved5 + request.lrc, ref response);
         }
     }
 }
