@@ -338,7 +338,7 @@ namespace EvbeVio
                     callbackinfo.order_sn = this.order_sn;
                     callbackinfo.out_trade_no = this.trade_no;
                     // Only the constructor is called, and the object is not kept.
-                    PrintPay print = new PrintPay(callbackinfo);
+                    new PrintPay(callbackinfo);
                 }
                 else
                 {
