@@ -803,7 +803,6 @@ namespace EvbeVio
         private void MainPayEvent()
         {
             FeedBack<JObject> f = GetPayBarcode();
-            PostLinkInfo httppost = staticVariable.postlinkinfo;
             if (f.status == true)
             {
                 this.Dispatcher.Invoke(new Action(delegate
@@ -1725,7 +1724,6 @@ namespace EvbeVio
             payload["t_key"] = "1_" + GlovalVariable.superclass.AESDecrypt(SuperClass.staticVariable.T_Key[1]);
             string data = JsonConvert.SerializeObject(payload);
             FeedBack<JObject> fb = GlovalVariable.superclass.POSTInterface(staticVariable.Store_Website, data, 1);
-            PostLinkInfo httppost = staticVariable.postlinkinfo;
             if (fb.status == true)
             {
                 callbackinfo = JsonConvert.DeserializeObject<CallbackInfo>(fb.result["vipcard_response"].ToString());
