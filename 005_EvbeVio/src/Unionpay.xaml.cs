@@ -213,7 +213,7 @@ namespace EvbeVio
             // More than two digits after the point drops the last character: "￥1.234" becomes
             // "￥1.23". Each assignment raises TextChanged again, and the repeats stop once no rule
             // changes the text.
-            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.ToString().Split('.')[1].Length > 2)
+            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.Split('.')[1].Length > 2)
             {
                 ModifyMoney.Text = ModifyMoney.Text.Substring(0, ModifyMoney.Text.Length - 1);
             }

@@ -382,7 +382,7 @@ namespace EvbeVio
             // Allows at most two decimals by cutting the last character once a third is typed.
             // Example: "￥1.234" has fraction "234", so the text becomes "￥1.23". Assigning Text
             // raises this handler again, and that second pass finishes the normalization.
-            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.ToString().Split('.')[1].Length > 2)
+            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.Split('.')[1].Length > 2)
             {
                 ModifyMoney.Text = ModifyMoney.Text.Substring(0, ModifyMoney.Text.Length - 1);
             }

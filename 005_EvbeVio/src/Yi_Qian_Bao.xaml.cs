@@ -217,7 +217,7 @@ namespace EvbeVio
             // Only the last character is removed. For example, "￥1.234" becomes "￥1.23".
             if (this.ModifyMoney.Text.IndexOf(".") != -1)
             {
-                if (this.ModifyMoney.Text.ToString().Split('.')[1].Length > 2)
+                if (this.ModifyMoney.Text.Split('.')[1].Length > 2)
                 {
                     // Assigning Text raises TextChanged again. The second pass finds the text
                     // already formed and makes no change, which ends the recursion.

@@ -119,7 +119,7 @@ namespace EvbeVio
         {
             // Drops the last typed character when it would make a third decimal: "￥1.234" becomes
             // "￥1.23"; the assignment raises TextChanged again, which then finds nothing to trim.
-            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.ToString().Split('.')[1].Length > 2)
+            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.Split('.')[1].Length > 2)
             {
                 ModifyMoney.Text = ModifyMoney.Text.Substring(0, ModifyMoney.Text.Length - 1);
             }

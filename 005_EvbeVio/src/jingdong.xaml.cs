@@ -359,7 +359,7 @@ namespace EvbeVio
         {
             // Drops the last typed character once more than two decimals are present, so "￥1.234"
             // becomes "￥1.23". Changing Text re-enters this handler with the shortened value.
-            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.ToString().Split('.')[1].Length > 2)
+            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.Split('.')[1].Length > 2)
             {
                 ModifyMoney.Text = ModifyMoney.Text.Substring(0, ModifyMoney.Text.Length - 1);
             }

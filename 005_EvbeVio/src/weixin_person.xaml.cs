@@ -157,7 +157,7 @@ namespace EvbeVio
         private void ModifyMoney_TextChanged(object sender, TextChangedEventArgs e)
         {
             //小数点只有两位
-            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.ToString().Split('.')[1].Length > 2)
+            if (ModifyMoney.Text.IndexOf(".") != -1 && ModifyMoney.Text.Split('.')[1].Length > 2)
             {
                 // Removes one trailing character, for example "￥12.345" becomes "￥12.34"; setting
                 // Text raises this handler again, so longer tails are trimmed one pass at a time.

@@ -284,7 +284,7 @@ namespace EvbeVio
         {
             if (ModifyMoney.Text.IndexOf(".") != -1)
             {
-                if (ModifyMoney.Text.ToString().Split('.')[1].Length > 2)
+                if (ModifyMoney.Text.Split('.')[1].Length > 2)
                 {
                     ModifyMoney.Text = ModifyMoney.Text.Substring(0, ModifyMoney.Text.Length - 1);
                 }
