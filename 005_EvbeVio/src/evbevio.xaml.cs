@@ -1530,49 +1530,49 @@ namespace EvbeVio
         //滚动动画
         void touch_timer_Tick(object sender, EventArgs e)
         {
-            if (i_count < 20)
+            if (scrollSteps < 20)
             {
                 if (buttonOk == 0)
                 {
-                    if (i2_num < 16.5)
+                    if (scrollOffset < 16.5)
                     {
-                        i2_num = 0;
-                        i_count = 0;
-                        sv.ScrollToVerticalOffset(i2_num);
+                        scrollOffset = 0;
+                        scrollSteps = 0;
+                        sv.ScrollToVerticalOffset(scrollOffset);
                         touch_timer.Stop();
                     }
                     else
                     {
-                        i2_num = i2_num - 16.4;
-                        i_count = i_count + 1;
-                        sv.ScrollToVerticalOffset(i2_num);
+                        scrollOffset = scrollOffset - 16.4;
+                        scrollSteps = scrollSteps + 1;
+                        sv.ScrollToVerticalOffset(scrollOffset);
                     }
                 }
                 else
                 {
-                    if (i2_num > 639.5)
+                    if (scrollOffset > 639.5)
                     {
-                        i2_num = 656;
-                        i_count = 0;
-                        sv.ScrollToVerticalOffset(i2_num);
+                        scrollOffset = 656;
+                        scrollSteps = 0;
+                        sv.ScrollToVerticalOffset(scrollOffset);
                         touch_timer.Stop();
                     }
                     else
                     {
-                        i2_num = i2_num + 16.4;
-                        i_count = i_count + 1;
-                        sv.ScrollToVerticalOffset(i2_num);
+                        scrollOffset = scrollOffset + 16.4;
+                        scrollSteps = scrollSteps + 1;
+                        sv.ScrollToVerticalOffset(scrollOffset);
                     }
                 }
             }
             else
             {
-                i_count = 0;
+                scrollSteps = 0;
                 touch_timer.Stop();
             }
         }
-        double i_count = 0;
-        double i2_num = 0;
+        double scrollSteps = 0;
+        double scrollOffset = 0;
         //支付窗拖动
         private void PayPanel_MouseDown(object sender, MouseButtonEventArgs e)
         {
