@@ -2416,10 +2416,10 @@ namespace EvbeVio
         {
             if (Key.Return == e.Key)
             {
-                bool a = GlovalVariable.superclass.GetMD5Str(passwordBox.Password) == SuperClass.SetupSystem.setupSystem.setupsystem.lock_password;
-                PasswordPanel_SET.Visibility = a == true ? Visibility.Hidden : Visibility.Visible;
+                bool passwordMatches = GlovalVariable.superclass.GetMD5Str(passwordBox.Password) == SuperClass.SetupSystem.setupSystem.setupsystem.lock_password;
+                PasswordPanel_SET.Visibility = passwordMatches == true ? Visibility.Hidden : Visibility.Visible;
                 passwordBox.Password = "";
-                if (a == true)
+                if (passwordMatches == true)
                 {
                     password_set(password_page_index);
                 }
