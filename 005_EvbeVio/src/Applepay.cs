@@ -73,7 +73,7 @@ namespace EvbeVio
         public delegate void SendMainHandler(int code,string typename, String barcode = "", decimal money = 0, decimal point = 0, String out_trade_no = "", String transaction_id = "");
 
         CallbackInfo callbackinfo;
-        UnionPosResponse_xgd response1;
+        UnionPosResponse_xgd response;
 
         public SendMainHandler sendmainHandler;
 
@@ -131,11 +131,11 @@ namespace EvbeVio
                 {
                     // Charges through the XGD terminal with the same request as Unionpay (0 = pay,
                     // amount in fen padded to 12, trade_no tail as trace and reference, cashier).
-                    response1 = new UnionPosResponse_xgd();
-                    Abmcs("0|" + (PayMoney * 100).ToString("0").PadLeft(12, '0') + "|000000|" + trade_no.Substring(trade_no.Length - 7) + "|" + trade_no.Substring(trade_no.Length - 7) + "|" + staticVariable.cashier.PadRight(12, '0'), ref response1);
-                    // The worker starts only when response1 carries response code "00". Otherwise
+                    response = new UnionPosResponse_xgd();
+                    Abmcs("0|" + (PayMoney * 100).ToString("0").PadLeft(12, '0') + "|000000|" + trade_no.Substring(trade_no.Length - 7) + "|" + trade_no.Substring(trade_no.Length - 7) + "|" + staticVariable.cashier.PadRight(12, '0'), ref response);
+                    // The worker starts only when response carries response code "00". Otherwise
                     // nothing happens after code 102.
-                    if (response1.ResponseCode == "00")
+                    if (response.ResponseCode == "00")
                     {
                         sendmainHandler(108, typeName, order_sn, PayMoney);
                         // A new UpdateInfo thread first waits for an earlier one to finish.

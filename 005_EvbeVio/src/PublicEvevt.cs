@@ -52,7 +52,7 @@ namespace EvbeVio
         /// <summary>
         /// Filled by Yi_Sign.
         /// </summary>
-        public static YiqianbaoResponse response1;
+        public static YiqianbaoResponse response;
         /// <summary>
         /// Start of the time stamps: 1970-01-01 08:00 local time.
         /// </summary>
@@ -288,11 +288,11 @@ namespace EvbeVio
 
         /// <summary>
         /// Sign-in of the Ping An 壹钱包 terminal. As with Union_Sign, the request is not part of this
-        /// program: the stand-in returns -1 and leaves response1 without "00".
+        /// program: the stand-in returns -1 and leaves response without "00".
         /// </summary>
         public static int Yi_Sign()
         {
-            response1 = new YiqianbaoResponse();
+            response = new YiqianbaoResponse();
             return -1;
         }
     }

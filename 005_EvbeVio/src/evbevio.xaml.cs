@@ -1932,7 +1932,7 @@ namespace EvbeVio
         //打开壹钱包
         private void OpenYiqianbao()
         {
-            if (PublicEvevt.Yi_Sign() == 0 && PublicEvevt.response1.ResponseCode.ToString() == "00")
+            if (PublicEvevt.Yi_Sign() == 0 && PublicEvevt.response.ResponseCode.ToString() == "00")
             {
                 this.Dispatcher.Invoke(new System.Action(() =>
                 {
