@@ -103,6 +103,22 @@ namespace EvbeVio
         #endregion
 
         /// <summary>
+        /// Sets the shared info object's period, action and key and serialises it while holding
+        /// info_lock, so a request body cannot take fields that another thread is writing.
+        /// </summary>
+        private string RequestBody(DateTime start, DateTime end, string action)
+        {
+            lock (info_lock)
+            {
+                info.time_start = PublicEvevt.GetTimeStamp(start);
+                info.time_end = PublicEvevt.GetTimeStamp(end);
+                info.action = action;
+                info.t_key = PublicEvevt.GetTKey();
+                return JsonConvert.SerializeObject(info);
+            }
+        }
+
+        /// <summary>
         /// Period start points, computed once in the constructor and not refreshed while the window
         /// stays open. start_time is the start of the period used by list and detail queries. It is
         /// reset only by Report_Info.
@@ -584,15 +600,7 @@ namespace EvbeVio
             // Requests today's summary from start_time to end_time; at this point start_time still
             // equals day_time. Each summary method sets every request field it relies on, because
             // the info object is shared with the other threads.
-            string request_body;
-            lock (info_lock)
-            {
-                info.time_start = PublicEvevt.GetTimeStamp(start_time);
-                info.time_end = PublicEvevt.GetTimeStamp(end_time);
-                info.action = "transactions/transaction_report";
-                info.t_key = PublicEvevt.GetTKey();
-                request_body = JsonConvert.SerializeObject(info);
-            }
+            string request_body = RequestBody(start_time, end_time, "transactions/transaction_report");
             // POSTInterface returns status, result and message. The request body is serialised
             // right here, so later writes to info by other threads cannot change this request.
             FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
@@ -688,15 +696,7 @@ namespace EvbeVio
         {
             // Seven-day request, same shape as the today request but starting at week_time.
             // dt_week is not bound here; Report_Info binds it when the seven-day button is chosen.
-            string request_body;
-            lock (info_lock)
-            {
-                info.time_start = PublicEvevt.GetTimeStamp(week_time);
-                info.time_end = PublicEvevt.GetTimeStamp(end_time);
-                info.action = "transactions/transaction_report";
-                info.t_key = PublicEvevt.GetTKey();
-                request_body = JsonConvert.SerializeObject(info);
-            }
+            string request_body = RequestBody(week_time, end_time, "transactions/transaction_report");
             FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             double combined_money = 0; //总收入
             
@@ -761,15 +761,7 @@ namespace EvbeVio
         private void ChartInfo_month()
         {
             // Month request, from the first of the month to end_time.
-            string request_body;
-            lock (info_lock)
-            {
-                info.time_start = PublicEvevt.GetTimeStamp(month_time);
-                info.time_end = PublicEvevt.GetTimeStamp(end_time);
-                info.action = "transactions/transaction_report";
-                info.t_key = PublicEvevt.GetTKey();
-                request_body = JsonConvert.SerializeObject(info);
-            }
+            string request_body = RequestBody(month_time, end_time, "transactions/transaction_report");
             FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             double combined_money = 0; //总收入
 
@@ -833,15 +825,7 @@ namespace EvbeVio
         {
             // Quarter request, from quarter_time to end_time. This is the last link, so it starts
             // no further thread.
-            string request_body;
-            lock (info_lock)
-            {
-                info.time_start = PublicEvevt.GetTimeStamp(quarter_time);
-                info.time_end = PublicEvevt.GetTimeStamp(end_time);
-                info.action = "transactions/transaction_report";
-                info.t_key = PublicEvevt.GetTKey();
-                request_body = JsonConvert.SerializeObject(info);
-            }
+            string request_body = RequestBody(quarter_time, end_time, "transactions/transaction_report");
             FeedBack<JObject> ChartInfo_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             double combined_money = 0; //总收入
 
@@ -900,15 +884,7 @@ namespace EvbeVio
             pd = true;
             // The request also carries page, page_size, keyword and trade_type from the shared
             // info object, as set by whichever handler started this load.
-            string request_body;
-            lock (info_lock)
-            {
-                info.time_start = PublicEvevt.GetTimeStamp(start_time);
-                info.time_end = PublicEvevt.GetTimeStamp(end_time);
-                info.action = "transactions/get_transaction_records_list";
-                info.t_key = PublicEvevt.GetTKey();
-                request_body = JsonConvert.SerializeObject(info);
-            }
+            string request_body = RequestBody(start_time, end_time, "transactions/get_transaction_records_list");
             FeedBack<JObject> transactions_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             // Clearing pd right after the call reopens the gate even if the parsing below fails.
             pd = false;
@@ -1153,15 +1129,7 @@ namespace EvbeVio
             // Runs on the UI thread from the grid selection handler. It fetches one record through
             // the list endpoint, with info.keyword already set to the selected order number, and
             // takes the first list entry as the match.
-            string request_body;
-            lock (info_lock)
-            {
-                info.time_start = PublicEvevt.GetTimeStamp(start_time);
-                info.time_end = PublicEvevt.GetTimeStamp(end_time);
-                info.action = "transactions/get_transaction_records_list";
-                info.t_key = PublicEvevt.GetTKey();
-                request_body = JsonConvert.SerializeObject(info);
-            }
+            string request_body = RequestBody(start_time, end_time, "transactions/get_transaction_records_list");
             // The call is made directly on the UI thread, so the window waits until it returns.
             FeedBack<JObject> transactions_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             // Resets the trade filter and the keyword after the request, so the next list load is
@@ -1222,17 +1190,9 @@ namespace EvbeVio
         {
             // Same in-flight gate as Transaction_Info, for the order list.
             pd = true;
-            string request_body;
-            lock (info_lock)
-            {
-                info.time_start = PublicEvevt.GetTimeStamp(start_time);
-                info.time_end = PublicEvevt.GetTimeStamp(end_time);
-                // Order list endpoint. It uses the same start_time window, page, page_size and keyword
-                // fields as the transaction list.
-                info.action = "order/get_store_order_detail";
-                info.t_key = PublicEvevt.GetTKey();
-                request_body = JsonConvert.SerializeObject(info);
-            }
+            // Order list endpoint. It uses the same start_time window, page, page_size and keyword
+            // fields as the transaction list.
+            string request_body = RequestBody(start_time, end_time, "order/get_store_order_detail");
             FeedBack<JObject> orders_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
             pd = false;
             // The keyword is cleared after each request, so a search affects one load only.
@@ -1372,15 +1332,7 @@ namespace EvbeVio
             // Called on the UI thread, with info.order_sn set by the shopping grid handler. The
             // response carries the order header, the goods lines in detail and the payments in
             // transactions.
-            string request_body;
-            lock (info_lock)
-            {
-                info.time_start = PublicEvevt.GetTimeStamp(start_time);
-                info.time_end = PublicEvevt.GetTimeStamp(end_time);
-                info.action = "order/get_order_goods_detail";
-                info.t_key = PublicEvevt.GetTKey();
-                request_body = JsonConvert.SerializeObject(info);
-            }
+            string request_body = RequestBody(start_time, end_time, "order/get_order_goods_detail");
             // Synchronous call on the UI thread. The order overlay is already visible while it
             // runs.
             FeedBack<JObject> oders_result = GlovalVariable.superclass.POSTInterface(SuperClass.staticVariable.Store_Website, request_body, GlovalVariable.process, 0, "0");
