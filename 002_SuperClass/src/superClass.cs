@@ -1851,8 +1851,9 @@ namespace SuperClass
         /// SQL更新语句
         /// </summary>
         /// <param name="sqlStr">更新语句</param>
+        /// <param name="parameters">the values of the statement's @ names</param>
         /// <returns></returns>
-        public FeedBack<int> UpdateMySQL(string sqlStr)
+        public FeedBack<int> UpdateMySQL(string sqlStr, params MySqlParameter[] parameters)
         {
             MySqlCommand mySqlCommand = null;
             FeedBack<int> status = new FeedBack<int>();
@@ -1866,6 +1867,7 @@ namespace SuperClass
                 }
                 mySqlCommand.CommandText = sqlStr;
                 mySqlCommand.CommandType = CommandType.Text;
+                mySqlCommand.Parameters.AddRange(parameters);
                 status.result = mySqlCommand.ExecuteNonQuery();
                 status.status = true;
                 status.code = 6001;
