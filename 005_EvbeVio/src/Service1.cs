@@ -740,7 +740,7 @@ namespace EvbeVio
             //会员卡支付
             else if (paytype == "vipcard")
             {
-                JObject Refund = sclass.POSTInterface(staticVariable.Store_Website, "{\"transaction_id\":\"" + transaction_id + "\",\"total_fee\":\"" + total_fee + "\",\"refund_fee\":\"" + refund_fee + "\",\"action\":\"alipay/refund\",\"t_key\":\"1_" + sclass.AESDecrypt(staticVariable.T_Key[1]) + "\"}", 1).result;
+                JObject Refund = sclass.POSTInterface(staticVariable.Store_Website, "{\"transaction_id\":\"" + transaction_id + "\",\"total_fee\":\"" + total_fee + "\",\"refund_fee\":\"" + refund_fee + "\",\"action\":\"vipcard/refund\",\"t_key\":\"1_" + sclass.AESDecrypt(staticVariable.T_Key[1]) + "\"}", 1).result;
                 if (Convert.ToInt32(Refund["status"]) == 1)
                 {
                     transaction.pay_status = "1";
