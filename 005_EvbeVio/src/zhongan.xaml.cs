@@ -598,17 +598,36 @@ namespace EvbeVio
                 if (GlovalVariable.overtime == true)
                 {
                     ///////////取消交易
-                    backInfo.status = false;
-                    backInfo.code = 6005;
-                    backInfo.message = "交易撤销成功";
-                    GlovalVariable.overtime = false;
-                    Dispatcher.Invoke(
-                    new Action(() =>
+                    FeedBack<JObject> fb2 = this.StopPayMonitor();
+                    if (fb2.status)
                     {
-                        this.sendmainHandler(107, "");
-                        screentimer.Stop();//停止超时定时器
-                    }));
-                    break;
+                        backInfo.status = false;
+                        backInfo.code = 6005;
+                        backInfo.result = fb2.result;
+                        backInfo.message = "交易撤销成功";
+                        GlovalVariable.overtime = false;
+                        Dispatcher.Invoke(
+                        new Action(() =>
+                        {
+                            this.sendmainHandler(107, "");
+                            screentimer.Stop();//停止超时定时器
+                        }));
+                        break;
+                    }
+                    else if (fb2.code == 6014)
+                    {
+                        backInfo.status = false;
+                        backInfo.code = 6014;
+                        backInfo.result = fb2.result;
+                        backInfo.message = "不允许撤销交易";
+                        GlovalVariable.overtime = false;
+                        Dispatcher.Invoke(
+                        new Action(() =>
+                        {
+                            screentimer.Stop();//停止超时定时器
+                        }));
+                        break;
+                    }
                 }
 
 
