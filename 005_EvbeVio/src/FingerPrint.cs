@@ -74,8 +74,8 @@ namespace EvbeVio
             //打开读取器
             result = currentReader.Open(Constants.CapturePriority.DP_PRIORITY_COOPERATIVE);
 
-            // A non-success code is shown and false is returned; CompareFingerPrint retries on
-            // false, so a reader that keeps failing shows one message box per attempt.
+            // A non-success code is shown and false is returned; the callers then stop, as they
+            // do when no reader is attached.
             if (result != Constants.ResultCode.DP_SUCCESS)
             {
                 System.Windows.Forms.MessageBox.Show("Error:  " + result);
@@ -251,15 +251,13 @@ namespace EvbeVio
             }
             CurrentReader = _readers[0];
             bool open;
-            // OpenReader is retried with no delay and no limit, so this call does not return until
-            // the reader opens.
-            do
+            // A reader that does not open ends the call, as no reader does above.
+            //打开指纹读取器
+            open = OpenReader();
+            if (!open)
             {
-                //打开指纹读取器
-                open = OpenReader();
-
+                return;
             }
-            while (!open);
             //开始指纹捕获
             StartCaptureAsync(this.CompareMatch);
         }

@@ -570,10 +570,11 @@ namespace EvbeVio
                                         this.CurrentReader = null;
                                     }
                                     this.CurrentReader = this._readers[0];
-                                    // Retries with no delay until Open succeeds; each failure
-                                    // shows a message box with the result code.
-                                    while (!this.OpenReader())
+                                    // A failure shows a message box with the result code and
+                                    // ends in the catch below, like a missing reader.
+                                    if (!this.OpenReader())
                                     {
+                                        throw new InvalidOperationException();
                                     }
                                     if (this.currentReader != null)
                                     {
@@ -1116,7 +1117,7 @@ namespace EvbeVio
 
         /// <summary>
         /// Opens the reader in cooperative priority; a failure is shown in a message box and
-        /// returns false, which the callers' while loops retry at once.
+        /// returns false, which stops the callers.
         /// </summary>
         private bool OpenReader()
         {
@@ -1182,7 +1183,7 @@ namespace EvbeVio
         }
 
         /// <summary>
-        /// Disposes any previous reader, takes the first connected reader, opens it with retries,
+        /// Disposes any previous reader, takes the first connected reader, opens it (or stops),
         /// and starts one asynchronous capture handled by CompareMatch. The return value of
         /// StartCaptureAsync is not checked; a failed start has already shown a message box.
         /// </summary>
@@ -1195,8 +1196,9 @@ namespace EvbeVio
                 this.CurrentReader = null;
             }
             this.CurrentReader = this._readers[0];
-            while (!this.OpenReader())
+            if (!this.OpenReader())
             {
+                return;
             }
             this.StartCaptureAsync(new DPUruNet.Reader.CaptureCallback(this.CompareMatch));
         }

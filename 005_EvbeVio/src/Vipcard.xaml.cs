@@ -539,13 +539,12 @@ namespace EvbeVio
                                         }
                                         CurrentReader = _readers[0];
 
-                                        // Calls OpenReader again with no delay until it succeeds.
-                                        // Every failed attempt shows a modal message box first, so
-                                        // the loop only moves on after a successful open.
-                                        do
+                                        // A failed open shows a modal message box and ends in the
+                                        // catch below, like a missing reader.
+                                        if (!OpenReader())
                                         {
+                                            throw new InvalidOperationException();
                                         }
-                                        while (!OpenReader());
 
                                         if (null != currentReader)
                                         {
@@ -1198,7 +1197,7 @@ namespace EvbeVio
         private DPUruNet.Fmd secondFinger;
         /// <summary>
         /// Opens currentReader in cooperative priority. A failure shows the SDK result code in a
-        /// modal box and returns false, which makes the calling do-while loop try again.
+        /// modal box and returns false, which stops the caller.
         /// </summary>
         private bool OpenReader()
         {
@@ -1274,10 +1273,10 @@ namespace EvbeVio
             }
             CurrentReader = _readers[0];
 
-            do
+            if (!OpenReader())
             {
+                return;
             }
-            while (!OpenReader());
 
             //Start Capture
             if (!StartCaptureAsync(this.CompareMatch))

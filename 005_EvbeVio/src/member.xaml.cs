@@ -662,7 +662,7 @@ namespace EvbeVio
                         evbevio.Fingerprint.CurrentReader = null;
                     }
                     evbevio.Fingerprint.CurrentReader = evbevio.Fingerprint._readers[0];
-                    while (!evbevio.Fingerprint.OpenReader()) ;
+                    if (!evbevio.Fingerprint.OpenReader()) throw new InvalidOperationException();
                     if (evbevio.Fingerprint.currentReader != null)
                     {
                         evbevio.Fingerprint.currentReader.CancelCapture();
@@ -1273,7 +1273,7 @@ namespace EvbeVio
                         evbevio.Fingerprint.CurrentReader = null;
                     }
                     evbevio.Fingerprint.CurrentReader = evbevio.Fingerprint._readers[0];
-                    while (!evbevio.Fingerprint.OpenReader()) ;
+                    if (!evbevio.Fingerprint.OpenReader()) throw new InvalidOperationException();
                     if (evbevio.Fingerprint.currentReader != null)
                     {
                         evbevio.Fingerprint.currentReader.CancelCapture();
@@ -1341,7 +1341,7 @@ namespace EvbeVio
                             evbevio.Fingerprint.CurrentReader = null;
                         }
                         evbevio.Fingerprint.CurrentReader = evbevio.Fingerprint._readers[0];
-                        while (!evbevio.Fingerprint.OpenReader()) ;
+                        if (!evbevio.Fingerprint.OpenReader()) throw new InvalidOperationException();
                         if (evbevio.Fingerprint.currentReader != null)
                         {
                             evbevio.Fingerprint.currentReader.CancelCapture();
@@ -1665,7 +1665,7 @@ namespace EvbeVio
             }
             evbevio.Fingerprint.CurrentReader = evbevio.Fingerprint._readers[0];
 
-            while (!evbevio.Fingerprint.OpenReader()) ;
+            if (!evbevio.Fingerprint.OpenReader()) throw new InvalidOperationException();
 
             //开始录入指纹
             evbevio.Fingerprint.StartCaptureAsync(this.CompareSave);

@@ -580,9 +580,9 @@ namespace EvbeVio
                                     //------------------------------------------
                                     //设置当前的reader
                                     CurrentReader = _readers[0];
-                                    while (!OpenReader());
-                                    // The loop above keeps calling OpenReader until Open succeeds.
-                                    // The handle it opened is then cancelled and disposed here,
+                                    if (!OpenReader()) throw new InvalidOperationException();
+                                    // A reader that does not open ends in the catch below, like a
+                                    // missing one. The handle it opened is cancelled and disposed here,
                                     // and CompareFingerPrint reopens the reader on the worker
                                     // thread.
                                     if (currentReader != null)
@@ -1198,8 +1198,7 @@ namespace EvbeVio
         {
             Constants.ResultCode result;
             // Opens the reader with cooperative priority. On failure it shows a modal box with the
-            // result code and returns false. Callers loop until it returns true, so each failed
-            // attempt shows another box.
+            // result code and returns false, and the callers stop.
             result = currentReader.Open(Constants.CapturePriority.DP_PRIORITY_COOPERATIVE);
 
             if (result != Constants.ResultCode.DP_SUCCESS)
@@ -1274,7 +1273,7 @@ namespace EvbeVio
             //-------------------------------------------------------
             //设置当前的reader
             CurrentReader = _readers[0];
-            while (!OpenReader());
+            if (!OpenReader()) return;
             //-------------------------------------------------------
             //比较指纹
             StartCaptureAsync(CompareMatch);
