@@ -13,8 +13,9 @@ namespace SuperClass.SetupSystem
         /// </summary>
         public string user { get; set; }
         /// <summary>
-        /// 用户密码
+        /// 用户密码, kept in memory only: it is not written to the file.
         /// </summary>
+        [JsonIgnore]
         public string pass { get; set; }
         /// <summary>
         /// 记住密码

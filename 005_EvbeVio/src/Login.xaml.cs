@@ -411,8 +411,9 @@ namespace EvbeVio
             File.Exists(staticVariable.rootDirectory + "InterfaceINI.dat") == true &&
             File.Exists(staticVariable.rootDirectory + "UserData.dat") == true)
             {
-                // Copies the stored user name and password into the static login fields and keeps
-                // the whole record for AutoLogin's checkbox decisions.
+                // Copies the stored user name into the static login fields (the file holds no
+                // password; GetLicense sets it from the licence) and keeps the whole record for
+                // AutoLogin's checkbox decisions.
                 UserInfo userinfo = UserInfo.GetUserInfo(staticVariable.rootDirectory + "UserData.dat");  //获取UserData信息
                 GlovalVariable.userinfo = userinfo;
                 staticVariable.loginname = userinfo.user;

@@ -38,6 +38,7 @@ namespace EvbeVio.Tests
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"), "UserData.dat");
             Assert.True(new UserInfo().SetUserInfo(new UserInfo { user = "cashier1", pass = "pw", auto_login = true }, path));
+            Assert.DoesNotContain("\"pw\"", File.ReadAllText(path));
             UserInfo back = UserInfo.GetUserInfo(path);
             Assert.Equal("cashier1", back.user);
             Assert.True(back.auto_login);
