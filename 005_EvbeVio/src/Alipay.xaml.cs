@@ -840,6 +840,8 @@ namespace EvbeVio
                 {
                     if (callbackinfo.code == 10003)
                     {
+                        // MonitorPayStatus renews trade_no, so the paid one is kept first.
+                        string paid_trade_no = trade_no;
                         var monitorFeedback = MonitorPayStatus();
                         if (monitorFeedback.status == true)
                         {
@@ -865,7 +867,7 @@ namespace EvbeVio
                             #endregion
                             #region"实时列表的添加"
                             var BuyPay = new BuyMoneyList();
-                            BuyPay.out_trade_no = trade_no;
+                            BuyPay.out_trade_no = paid_trade_no;
                             BuyPay.transaction_id = callbackinfo.trade_no;
                             BuyPay.typename = typeName;
                             BuyPay.trade_type = true;
